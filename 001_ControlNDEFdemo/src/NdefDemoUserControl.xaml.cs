@@ -20,12 +20,12 @@ using Microsoft.Win32;
 using Control_NDEFdemo.SecondaryWindows;
 using Control_NDEFdemo.HelperClasses;
 using Control_NDEFdemo.Help;
-using microsensys.DevTools.Folder;
+using static microsensys.DevTools.Folder;
 using microsensys.DevTools;
 using microsensys.DevTools.Converter;
 using microsensys.DevTools.DataStructures.NFC.CCBlocks;
 using System.IO;
-using microsensys.DevTools.Serializer.XML;
+using static microsensys.DevTools.Serializer.XML;
 using microsensys.DevTools.Serializer;
 using SharedClasses.Settings;
 
@@ -69,9 +69,14 @@ namespace Control_NDEFdemo
 		{
 			get
 			{
-				return "v1.1.7";
+				return StaticStringVersion;
 
 			}
+		}
+
+		public static string StaticStringVersion
+		{
+			get { return "v1.1.7"; }
 		}
 
 		string AppName

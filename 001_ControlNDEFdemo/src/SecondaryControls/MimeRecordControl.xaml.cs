@@ -4,7 +4,7 @@
  * entry, so GetNdefRecord gets the same type back. The owner can lock the type, fill the data from
  * datasets and hook the close button, which also removes the control from its panel.
  */
-using microsensys.DevTools.DataStructures.NFC.TLV_Blocks.NdefMessageTlv;
+using static microsensys.DevTools.DataStructures.NFC.TLV_Blocks.NdefMessageTlv;
 using System.Reflection;
 using System.Windows.Controls;
 

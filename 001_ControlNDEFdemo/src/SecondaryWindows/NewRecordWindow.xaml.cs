@@ -19,7 +19,7 @@ namespace Control_NDEFdemo.SecondaryWindows
         }
         /// <summary>
         /// Which type of record was selected.
-        /// 0 - Text, 1 - URI, 2 - MIME, 3 - external, 4 - custom
+        /// 0 - Text, 1 - URI, 2 - MIME, 3 - external, 4 - custom, 5 - URL (ISO 61406)
         /// </summary>
         public int SelectedRecordType
         {

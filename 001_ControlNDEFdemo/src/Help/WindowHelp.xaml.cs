@@ -1,0 +1,44 @@
+/*
+ * Hosts the NDEF demo's help page and closes on Escape.
+ */
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Input;
+
+namespace Control_NDEFdemo.Help
+{
+	/// <summary>
+	/// Interaction logic for WindowHelp.xaml
+	/// </summary>
+	public partial class WindowHelp : Window
+	{
+		/// <summary>
+		/// Set as soon as the window starts closing, so holders of this window can tell a closed
+		/// instance apart.
+		/// </summary>
+		internal bool IsClosed = false;
+
+		public WindowHelp()
+		{
+			InitializeComponent();
+		}
+
+		private void Window_Loaded(object sender, RoutedEventArgs e)
+		{
+			root.Children.Add(new NDEFdemoHelp_en());
+		}
+
+		private void Window_Closing(object sender, CancelEventArgs e)
+		{
+			IsClosed = true;
+		}
+
+		private void Window_PreviewKeyUp(object sender, KeyEventArgs e)
+		{
+			if (e.Key == Key.Escape)
+			{
+				this.Close();
+			}
+		}
+	}
+}
