@@ -26,9 +26,7 @@ using microsensys.DevTools.DataStructures;
 using microsensys.DevTools.DataStructures.ISO15459;
 using Converter = microsensys.DevTools.Converter;
 using CommandInfo = microsensys.DevTools.Communication.InterfaceControl.CommandInfo;
-using DynamicDataDisplay;
 
-using ReaderInformation = microsensys.DevTools.Communication.Protocols.iIDv4.Commands1.OptionalInformation.ReadMiscellaneous;
 using Control_SENSORdemo.Commands;
 using Control_SENSORdemo.HelperClasses;
 

@@ -1,6 +1,7 @@
 using microsensys.DevTools;
 using microsensys.DevTools.Communication.Protocols;
-using microsensys.DevTools.Communication.Transport;
+using iIDv4 = microsensys.DevTools.Communication.Protocols.iIDv4;
+using iID3000Pro = microsensys.DevTools.Communication.Protocols.iID3000Pro;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -52,7 +53,7 @@ namespace Control_SENSORdemo
                     _dlg.Owner = WindowOwner;
                 _dlg.ShowDialog();
 
-                if (_dlg.DialogResult.Value == true)
+                if (_dlg.DialogResult == true)
                 {
                     if (m_Settings.TemperatureUnit != _dlg.SelectedUnitTemp || m_Settings.PressureUnit != _dlg.SelectedUnitPress)
                     {
@@ -104,8 +105,8 @@ namespace Control_SENSORdemo
                     }
                     m_IntControl.StartSendingCommands(lst);
 
-                    (sender as Button).Tag = "Start";
-                    (sender as Button).Content = FindResource("Play");
+                    button_Start.Tag = "Start";
+                    button_Start.Content = FindResource("Play");
                     progressBar1.IsIndeterminate = false;
 
                     try { if (WindowTaskbarProgress != null) WindowTaskbarProgress.ProgressState = TaskbarItemProgressState.None; } catch { }
@@ -113,8 +114,8 @@ namespace Control_SENSORdemo
                 else
                 {
                     Tracer.WriteLine("Play pressed");
-                    (sender as Button).Tag = "Pause";
-                    (sender as Button).Content = FindResource("Pause");
+                    button_Start.Tag = "Pause";
+                    button_Start.Content = FindResource("Pause");
                     progressBar1.IsIndeterminate = true;
 
                     try { if (WindowTaskbarProgress != null) WindowTaskbarProgress.ProgressState = TaskbarItemProgressState.Indeterminate; } catch { }
@@ -276,7 +277,7 @@ namespace Control_SENSORdemo
                 lst.Add(new Command("Reader-ID", m_IntControl.get3000Command(0xF6, null)));
                 if (IsSearchEnabled == true)
                 {
-                    lst.Add(new Command("search for a TELID", m_IntControl.get3000Command(SensorCommandBytes.iIDL_Sensor_CMD, SensorCommandBytes.iIDL_TELIDData_Param), null, new CommandInfo.ErrorHandling(true, false)));
+                    lst.Add(new Command("search for a TELID", m_IntControl.get3000Command(SensorCommandBytes.get_iIDL_Sensor_CMD, SensorCommandBytes.get_iIDL_TELIDData_Param), null, new CommandInfo.ErrorHandling(true, false)));
                 }
             }
 

@@ -2,17 +2,11 @@ using System;
 using System.Globalization;
 using System.Linq;
 using microsensys.DevTools;
-using microsensys.DevTools.Protocol.MSSreader.InterandCommands;
 using System.Windows.Media.Animation;
 
-using LX = microsensys.DevTools.Converter.ExceptionFormatter;
 using Control_SENSORdemo.Settings;
-using microsensys.DevTools.Protocol.MSSreader.Functions;
 using Control_SENSORdemo.SecondaryControls;
-using microsensys.WpfComponents.SocketControls.Controls;
 using Control_SENSORdemo.HelperClasses;
-using microsensys.WpfComponents.SocketControls.Converters;
-using microsensys.DevTools.Messages;
 using microsensys.DevTools.DataStructures;
 using microsensys.DevTools.DataStructures.ISO15459;
 using microsensys.DevTools.Converter;
@@ -580,7 +574,7 @@ namespace Control_SENSORdemo
                         tempVal &= 0x7fff; // two's complement for negative numbers
 
                         // extract signed bit (first bit of high byte)
-                        if ((_response[2] & 0x80) != 0)
+                        if ((_response[10] & 0x80) != 0)
                         {										// Check if bit 15 is SET
                             tempVal -= 32768;						// 16 Bit 2s COMPLEMENT
                         }
@@ -633,7 +627,7 @@ namespace Control_SENSORdemo
                         int16_val >>= 2;
                         int16_val &= 0x1FFF;	// two's complement to negative numbers
 
-                        if ((_response[8] & 0x80) != 0)
+                        if ((_response[10] & 0x80) != 0)
                         { 
                             // Check if bit 15 is SET
                             int16_val -= 8192;

@@ -5,13 +5,10 @@ using microsensys.DevTools.DataStructures.ISO15459;
 using microsensys.DevTools.Communication;
 using Control_SENSORdemo.SecondaryControls;
 using System;
-using ExportEventsTablePage;
 using Control_SENSORdemo.Settings;
-using microsensys.DevTools.Counter;
 using System.Xml.Serialization;
 using Control_SENSORdemo.HelperClasses;
 using System.Windows.Media.Animation;
-using LanguageResources;
 
 namespace Control_SENSORdemo
 {

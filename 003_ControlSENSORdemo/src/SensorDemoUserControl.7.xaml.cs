@@ -1,10 +1,8 @@
-using SharedControls;
 using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using microsensys.DevTools;
-using Control_SENSORdemo.Dialogs;
 using Control_SENSORdemo.Settings;
 using Control_SENSORdemo.Help;
 using Control_SENSORdemo.HelperClasses;
@@ -704,7 +702,7 @@ namespace Control_SENSORdemo
             return measurement;
         }
 
-        double RoundValue(double _value, DecimalDigits _digits, DecimalDigits_UHF _digitsUhf, int _index, int _defaultRound)
+        double RoundValue(double _value, DecimalDigits _digits, DecimalDigits_UHF _digitsUhf = null, int _index = 0, int _defaultRound = 1)
         {
             if (_digits != null)
             {
@@ -742,7 +740,7 @@ namespace Control_SENSORdemo
             return meas;
         }
 
-        internal double GetPressureNewUnit(double _pressInmbar, DecimalDigits _digits, DecimalDigits_UHF _digitsUhf, int _index)
+        internal double GetPressureNewUnit(double _pressInmbar, DecimalDigits _digits, DecimalDigits_UHF _digitsUhf = null, int _index = 0)
         {
             double meas = _pressInmbar;
             switch (m_Settings.PressureUnit)

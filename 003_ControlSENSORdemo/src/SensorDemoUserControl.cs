@@ -18,7 +18,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Shapes;
 using microsensys.DevTools;
-using microsensys.DevTools.SensorComponents;
 using System.Xml.Serialization;
 using Control_SENSORdemo.SecondaryControls;
 using Control_SENSORdemo.Properties;

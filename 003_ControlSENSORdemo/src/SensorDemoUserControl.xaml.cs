@@ -14,11 +14,7 @@ using microsensys.DevTools.Communication.InterfaceControl;
 using microsensys.DevTools.Communication.Protocols;
 using microsensys.DevTools.Communication.Protocols.iID3000Pro;
 using microsensys.DevTools.Communication.Protocols.iIDv4;
-using microsensys.DevTools.Output;
-using microsensys.DevTools.Serializer.XML;
-using microsensys.DevTools.Special;
-using microsensys.DevTools.Special.TemperatureConversion;
-using SharedControls;
+using static microsensys.DevTools.Serializer.XML;
 using SharedControls.HelperWindows;
 using System;
 using System.Collections.Generic;
@@ -26,15 +22,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Control_SENSORdemo.Commands;
-using Control_SENSORdemo.FilesIO;
 using Control_SENSORdemo.Help;
-using Control_SENSORdemo.Option_Check;
-using Control_SENSORdemo.Result_Log;
 using Control_SENSORdemo.SecondaryControls;
 using Control_SENSORdemo.Settings;
 using SharedClasses;
-using SharedClasses.LogInfo;
-using SharedClasses.TempSensor;
 using SharedClasses.Settings;
 
 namespace Control_SENSORdemo
@@ -45,10 +36,6 @@ namespace Control_SENSORdemo
     public partial class SensorDemoUserControl : UserControl
     {
         #region Event Args
-        /// <summary>
-        /// The control passes itself, so a subscriber can tell which instance to take away.
-        /// </summary>
-        public delegate void ForceRemoveEventHandler(SensorDemoUserControl _ctrl);
         /// <summary>
         /// Raised from UserControl_Loaded only when the reader port cannot be opened; any exception
         /// thrown by a subscriber is caught and ignored there.
@@ -91,6 +78,11 @@ namespace Control_SENSORdemo
                                                    + 1 + "."
                                                    + 7;
         } }
+
+        /// <summary>
+        /// StringVersion without an instance, for the launcher's About window
+        /// </summary>
+        public static string StaticStringVersion { get { return "v1.1.7"; } }
 
         /// <summary>
         /// returns true if the tag of the start button is "Pause",
@@ -432,7 +424,7 @@ namespace Control_SENSORdemo
                 // Turn OFF the HF field
                 cmds.Add(new Command(
                     "Reader-ID",
-                    CMDs.Reader_ReadReaderID(m_IntControl.IsBTDevice),
+                    microsensys.DevTools.Communication.Protocols.iID3000Pro.CMDs.Reader_ReadReaderID(m_IntControl.IsBTDevice),
                     null,
                     new microsensys.DevTools.Communication.InterfaceControl.CommandInfo.ErrorHandling(true, true)));
 

@@ -1,6 +1,6 @@
 namespace Control_SENSORdemo.Commands
 {
-    using caltatra.DevTools.Communication.Protocols.iIDv4;
+    using microsensys.DevTools.Communication.Protocols.iIDv4;
 
     public struct SensorCommandBytes
     {

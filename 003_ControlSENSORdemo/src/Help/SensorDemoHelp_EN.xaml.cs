@@ -2,6 +2,7 @@ namespace Control_SENSORdemo.Help
 {
     using Control_SENSORdemo.HelperClasses;
     using Control_SENSORdemo.SecondaryControls;
+    using microsensys.LogFiles;
     using System.Collections.Generic;
     using System.Threading;
     using System.Windows;
@@ -42,15 +43,15 @@ namespace Control_SENSORdemo.Help
                 {
                     List<byte> bytes = new List<byte>(new byte[] { 0x20, 0x10, 0x01, 0x14 });
                     userControl.Dispatcher.Invoke(new SetTypeCallback(userControl.SetType_PcVcSVcAc), bytes);
-                    userControl.Dispatcher.Invoke(new AddValueCallback(userControl.AddNewSensorMeasurement), new SensorMeasurement(new SensorValue(PhysicalSizes.Temperature, 20.5, UnitStrings.GetUnitString(Units.Temp_GradCelsius))), false);
+                    userControl.Dispatcher.Invoke(new AddValueCallback(userControl.AddNewSensorMeasurement), new SensorMeasurement(new SensorValue(PhysicalSizes.Temperature, 20.5, UnitStrings.GetUnitString(Units.Temp_GradCelsius))), MeasurementResult.ResultState.OK, false);
                     Thread.Sleep(500);
-                    userControl.Dispatcher.Invoke(new AddValueCallback(userControl.AddNewSensorMeasurement), new SensorMeasurement(new SensorValue(PhysicalSizes.Temperature, 18, UnitStrings.GetUnitString(Units.Temp_GradCelsius))), false);
+                    userControl.Dispatcher.Invoke(new AddValueCallback(userControl.AddNewSensorMeasurement), new SensorMeasurement(new SensorValue(PhysicalSizes.Temperature, 18, UnitStrings.GetUnitString(Units.Temp_GradCelsius))), MeasurementResult.ResultState.OK, false);
                     Thread.Sleep(500);
-                    userControl.Dispatcher.Invoke(new AddValueCallback(userControl.AddNewSensorMeasurement), new SensorMeasurement(new SensorValue(PhysicalSizes.Temperature, 20, UnitStrings.GetUnitString(Units.Temp_GradCelsius))), false);
+                    userControl.Dispatcher.Invoke(new AddValueCallback(userControl.AddNewSensorMeasurement), new SensorMeasurement(new SensorValue(PhysicalSizes.Temperature, 20, UnitStrings.GetUnitString(Units.Temp_GradCelsius))), MeasurementResult.ResultState.OK, false);
                     Thread.Sleep(500);
-                    userControl.Dispatcher.Invoke(new AddValueCallback(userControl.AddNewSensorMeasurement), new SensorMeasurement(new SensorValue(PhysicalSizes.Temperature, 20.5, UnitStrings.GetUnitString(Units.Temp_GradCelsius))), false);
+                    userControl.Dispatcher.Invoke(new AddValueCallback(userControl.AddNewSensorMeasurement), new SensorMeasurement(new SensorValue(PhysicalSizes.Temperature, 20.5, UnitStrings.GetUnitString(Units.Temp_GradCelsius))), MeasurementResult.ResultState.OK, false);
                     Thread.Sleep(500);
-                    userControl.Dispatcher.Invoke(new AddValueCallback(userControl.AddNewSensorMeasurement), new SensorMeasurement(new SensorValue(PhysicalSizes.Temperature, 21.5, UnitStrings.GetUnitString(Units.Temp_GradCelsius))), false);
+                    userControl.Dispatcher.Invoke(new AddValueCallback(userControl.AddNewSensorMeasurement), new SensorMeasurement(new SensorValue(PhysicalSizes.Temperature, 21.5, UnitStrings.GetUnitString(Units.Temp_GradCelsius))), MeasurementResult.ResultState.OK, false);
                     dispose = true;
                 }
             }

@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Research.DynamicDataDisplay.Common;
 using SharedClasses;
-using Control_SENSORdemo.SecondaryControls.CACSControls;
 using Microsoft.Research.DynamicDataDisplay.DataSources;
 using System.Windows.Controls;
 using System.Windows;
 using microsensys.DevTools.Converter;
 using System.IO.Ports;
-using CFFA.AppSpecific.ValueDecoder;
 using Control_SENSORdemo.Settings;
 using Microsoft.Win32;
 using System.Linq;
@@ -264,7 +262,7 @@ namespace Control_SENSORdemo.HelperClasses
             this.Values.Add(_value);
         }
 
-        public SensorMeasurement(SensorValue[] _values)
+        public SensorMeasurement(params SensorValue[] _values)
             : this()
         {            
             this.Values.AddRange(_values);
@@ -345,7 +343,7 @@ namespace Control_SENSORdemo.HelperClasses
             { 
                 //the timestamp of the first measurements are probably off, we have to assign them new timestamps
                 int timestampOffset = 10;
-                for (int i = m.Count - 1; i > 0; i--)
+                for (int i = m.Count - 1; i >= 0; i--)
                 {
                     m[i].Timestamp = m[i].Timestamp.AddMilliseconds(-timestampOffset);
                     timestampOffset += 10;

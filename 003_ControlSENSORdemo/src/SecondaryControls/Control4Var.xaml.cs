@@ -332,10 +332,9 @@ namespace Control_SENSORdemo.SecondaryControls
                 // inline.
                 this.Dispatcher.Invoke(new Action(() =>
                 {
-                    // FindResource throws when no resource has the key, and this control's XAML
-                    // defines none, so the key must resolve from an enclosing element or the
-                    // application. The exception comes back through Invoke and the empty catch
-                    // drops it, so the blink is simply skipped.
+                    // FindResource throws when no resource has the key; this control's XAML
+                    // merges Resources/TELIDResources.xaml, which holds it. An exception comes
+                    // back through Invoke and the empty catch drops it, so the blink is skipped.
                     Storyboard sb = this.FindResource("sb_Found") as Storyboard;
                     sb.Begin(this.AnimationLED);
                 }));
@@ -560,16 +559,16 @@ namespace Control_SENSORdemo.SecondaryControls
                     if (!Double.IsNaN(_values[0].Magnitude))
                         this.labelValue1.Content = SymbolsFunctions.GetSymbolFromPhysicalSize(_values[0].ValueType) + _values[0].Magnitude.ToString() + _values[0].Unit;
                     if (!Double.IsNaN(_values[1].Magnitude))
-                        this.labelValue2.Content = SymbolsFunctions.GetSymbolFromPhysicalSize(_values[1].ValueType) + _values[1].Magnitude.ToString() + _values[1].Unit;
+                        this.labelValue2.Content = SymbolsFunctions.GetSymbolFromPhysicalSize(_values[1].ValueType, 1) + _values[1].Magnitude.ToString() + _values[1].Unit;
                     break;
                 case 3: // Humidity + Temperature + Pressure
                     if (!Double.IsNaN(_values[0].Magnitude))
                         this.labelValue1.Content = SymbolsFunctions.GetSymbolFromPhysicalSize(_values[0].ValueType) + _values[0].Magnitude.ToString() + _values[0].Unit;
                     if (!Double.IsNaN(_values[1].Magnitude))
-                        this.labelValue2.Content = SymbolsFunctions.GetSymbolFromPhysicalSize(_values[1].ValueType) + _values[1].Magnitude.ToString() + _values[1].Unit;
+                        this.labelValue2.Content = SymbolsFunctions.GetSymbolFromPhysicalSize(_values[1].ValueType, 1) + _values[1].Magnitude.ToString() + _values[1].Unit;
                     // Replaces any calibration text the Calibration setter placed in labelValue3.
                     if (!Double.IsNaN(_values[2].Magnitude))
-                        this.labelValue3.Content = SymbolsFunctions.GetSymbolFromPhysicalSize(_values[2].ValueType) + _values[2].Magnitude.ToString() + _values[2].Unit;
+                        this.labelValue3.Content = SymbolsFunctions.GetSymbolFromPhysicalSize(_values[2].ValueType, 2) + _values[2].Magnitude.ToString() + _values[2].Unit;
                     break;
                 case 4: // TEST FW (Rocky100-2000glc-a + TMP121 + ADS1118 + BME280 + ADXL362)
                     // Only this four-value case feeds the small labels that the four-plotter
@@ -577,11 +576,11 @@ namespace Control_SENSORdemo.SecondaryControls
                     if (!Double.IsNaN(_values[0].Magnitude))
                         this.label_MiniValue1.Text = SymbolsFunctions.GetSymbolFromPhysicalSize(_values[0].ValueType) + _values[0].Magnitude.ToString() + _values[0].Unit;
                     if (!Double.IsNaN(_values[1].Magnitude))
-                        this.label_MiniValue2.Text = SymbolsFunctions.GetSymbolFromPhysicalSize(_values[1].ValueType) + _values[1].Magnitude.ToString() + _values[1].Unit;
+                        this.label_MiniValue2.Text = SymbolsFunctions.GetSymbolFromPhysicalSize(_values[1].ValueType, 1) + _values[1].Magnitude.ToString() + _values[1].Unit;
                     if (!Double.IsNaN(_values[2].Magnitude))
-                        this.label_MiniValue3.Text = SymbolsFunctions.GetSymbolFromPhysicalSize(_values[2].ValueType) + _values[2].Magnitude.ToString() + _values[2].Unit;
+                        this.label_MiniValue3.Text = SymbolsFunctions.GetSymbolFromPhysicalSize(_values[2].ValueType, 2) + _values[2].Magnitude.ToString() + _values[2].Unit;
                     if (!Double.IsNaN(_values[3].Magnitude))
-                        this.label_MiniValue4.Text = SymbolsFunctions.GetSymbolFromPhysicalSize(_values[3].ValueType) + _values[3].Magnitude.ToString() + _values[3].Unit;
+                        this.label_MiniValue4.Text = SymbolsFunctions.GetSymbolFromPhysicalSize(_values[3].ValueType, 3) + _values[3].Magnitude.ToString() + _values[3].Unit;
                     break;
             }
         }
@@ -2245,7 +2244,7 @@ namespace Control_SENSORdemo.SecondaryControls
                     // equals signs and colons removed, so only the remaining characters name the
                     // value.
                     foreach (SensorValue sensorValue in this.m_MeasurementList[i].Values)
-                        measurement.AddValue(SymbolsFunctions.GetSymbolFromPhysicalSize(sensorValue.ValueType).Replace(" ", "").Replace("=", "").Replace(":", ""), sensorValue.Magnitude, sensorValue.Unit);
+                        measurement.AddValue(SymbolsFunctions.GetSymbolFromPhysicalSize(sensorValue.ValueType, this.m_MeasurementList[i].Values.IndexOf(sensorValue)).Replace(" ", "").Replace("=", "").Replace(":", ""), sensorValue.Magnitude, sensorValue.Unit);
 
                     telidLogInfo.ValueList.Add(measurement);
                 }
@@ -2281,7 +2280,7 @@ namespace Control_SENSORdemo.SecondaryControls
                     }
 
                     foreach (SensorValue sensorValue in this.m_MeasurementList[i].Values)
-                        measurement.AddValue(SymbolsFunctions.GetSymbolFromPhysicalSize(sensorValue.ValueType).Replace(" ", "").Replace("=", "").Replace(":", ""), sensorValue.Magnitude, sensorValue.Unit);
+                        measurement.AddValue(SymbolsFunctions.GetSymbolFromPhysicalSize(sensorValue.ValueType, this.m_MeasurementList[i].Values.IndexOf(sensorValue)).Replace(" ", "").Replace("=", "").Replace(":", ""), sensorValue.Magnitude, sensorValue.Unit);
 
                     telidLogInfo.ValueList.Add(measurement);
                 }

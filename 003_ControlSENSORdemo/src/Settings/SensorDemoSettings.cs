@@ -55,7 +55,7 @@ namespace Control_SENSORdemo.Settings
         }
 
         #region Decimal Digits
-        public DecimalDigits GetDecimalDigits(byte _phSize, byte _sensorType, Codebytes _TELID)
+        public DecimalDigits GetDecimalDigits(byte _phSize, byte _sensorType, Codebytes _TELID = null)
         {
             foreach (DecimalDigits dd in this.DecDigitsList)
             {
@@ -159,7 +159,7 @@ namespace Control_SENSORdemo.Settings
 
         internal bool Save(string _appName)
         {
-            return caltatra.DevTools.Serializer.XML.SaveSettings.Save<SensorDemoSettings>(_appName, this);
+            return microsensys.DevTools.Serializer.XML.SaveSettings.Save<SensorDemoSettings>(_appName, this);
         }
 
         private static bool IsProductInfoInitialized(Uhf_ProdStr _prodInfo)
@@ -186,7 +186,7 @@ namespace Control_SENSORdemo.Settings
         public static SensorDemoSettings Load(string _appName)
         {
             SensorDemoSettings sett;
-            if (!caltatra.DevTools.Serializer.XML.SaveSettings.Load<SensorDemoSettings>(_appName, out sett))
+            if (!microsensys.DevTools.Serializer.XML.SaveSettings.Load<SensorDemoSettings>(_appName, out sett))
             {
                 sett = new SensorDemoSettings();
             }
@@ -199,7 +199,7 @@ namespace Control_SENSORdemo.Settings
                     sett.T412_02_ChargeTime_ms = int.MinValue;
                 }
                 sett.SettingsVersion = CurrentSettingsVersion;
-                caltatra.DevTools.Serializer.XML.SaveSettings.Save<SensorDemoSettings>(_appName, sett);
+                microsensys.DevTools.Serializer.XML.SaveSettings.Save<SensorDemoSettings>(_appName, sett);
             }
             return sett;
         }
