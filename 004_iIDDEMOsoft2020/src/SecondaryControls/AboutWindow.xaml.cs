@@ -55,7 +55,7 @@ namespace iID_DEMOsoft_2020.SecondaryControls
             // One "name, tab, version" line per demo, with no newline after the last line.
             string versions = "";
             versions += String.Format("SCANdemo:\t{0}\n", Control_SCANdemo.ScanDemoUserControl.StaticStringVersion);
-            versions += String.Format("TEXTdemo:\t{0}\n", Control_TEXTdemo.TextDemoUserControl.StaticStringVersion);
+            versions += String.Format("TEXTdemo:\t{0}\n", Control_RWdemo.ReadWriteDemoUserControl.StaticStringVersion);
             versions += String.Format("SENSORdemo:\t{0}\n", Control_SENSORdemo.SensorDemoUserControl.StaticStringVersion);
             versions += String.Format("NDEFdemo:\t{0}", Control_NDEFdemo.NdefDemoUserControl.StaticStringVersion);
             textBlock_AppsVersions.Text = versions;
