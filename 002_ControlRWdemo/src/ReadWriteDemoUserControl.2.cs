@@ -534,7 +534,7 @@ namespace Control_RWdemo
                         m_currentLoggingInfo.ConfigFileName = m_DatasetParams.LastLoadedFile;
                         m_currentLoggingInfo.DatasetsFileName = m_DatasetParams.LastLoadedDatasetFile;
                         m_currentLoggingInfo.DatasetNumber = m_DatasetParams.DatasetPointer;
-                        m_currentLoggingInfo.DatasetContents = m_DatasetParams.CurrentDataset.ContentList;
+                        m_currentLoggingInfo.DatasetContents = m_DatasetParams.GetCurrentDatasetContentList();
                     }
                     StartWriteOperation(e.OperationName, tagInfo.ToArray(), IDstring, operationStart, operationLength, contentToWrite, (byte)dsfid);
                     break;

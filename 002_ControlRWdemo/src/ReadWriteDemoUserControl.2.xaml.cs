@@ -18,16 +18,6 @@ namespace Control_RWdemo
 
     public partial class ReadWriteDemoUserControl : UserControl
     {
-        #region Members
-        InterfaceControl m_IntControl;
-        ReaderInfo m_ReaderInfo;
-        readonly List<byte> m_localTempBytes;
-        readonly List<byte> m_localBytesToComplete;
-        OffsetParameters m_Offset;
-        PicoTagParameters m_PicoTagParams;
-
-
-        #endregion
 
         #region Methods
 
@@ -163,13 +153,13 @@ namespace Control_RWdemo
                         {
                             if (TabWriteCmd.Count < 1 || toBlock != thisBlock)
                             {
-                                if ((thisBlock & 0xFF0000) > 0)
+                                if ((toBlock & 0xFF0000) > 0)
                                 {
-                                    TabWriteCmd.Add(new Command("reading offset bytes", m_IntControl.get3000Command(IIDL_ReadBlock64_CMD, new byte[] { (byte)(toBlock >> 16), (byte)(toBlock >> 8), (byte)(toBlock & 0xFF) })));
+                                    TabWriteCmd.Add(new Command("reading bytes to complete block", m_IntControl.get3000Command(IIDL_ReadBlock64_CMD, new byte[] { (byte)(toBlock >> 16), (byte)(toBlock >> 8), (byte)(toBlock & 0xFF) })));
                                 }
                                 else
                                 {
-                                    TabWriteCmd.Add(new Command("reading offset bytes", m_IntControl.get3000Command(IIDL_ReadBlock64_CMD, new byte[] { (byte)(toBlock >> 8), (byte)(toBlock & 0xFF) })));
+                                    TabWriteCmd.Add(new Command("reading bytes to complete block", m_IntControl.get3000Command(IIDL_ReadBlock64_CMD, new byte[] { (byte)(toBlock >> 8), (byte)(toBlock & 0xFF) })));
                                 }
                             }
                             m_Offset.CompleteLastBlockToWrite = true;
@@ -198,7 +188,7 @@ namespace Control_RWdemo
                             }
                             BlockPayload.Insert(0, (byte)(block & 0xFF));
                             BlockPayload.Insert(0, (byte)(block >> 8));
-                            if ((block & 0xFF000) > 0)
+                            if ((block & 0xFF0000) > 0)
                             {
                                 BlockPayload.Insert(0, (byte)(block >> 16));
                             }
@@ -242,7 +232,7 @@ namespace Control_RWdemo
                         switch (m_IntControl.ConnectionSettings.ProtocolType)
                         {
                             case ProtocolTypes.ISO15693:
-                                TabWriteCmd.Add(new Command("setting ISO15693 Option Flag", m_IntControl.get3000Command(ISO15693_SetOptionFlag_CMD, new byte[] { iso15693Flag })));
+                                TabWriteCmd.Add(new Command("setting ISO15693 Option Flag", m_IntControl.get3000Command(WriteCommandBytes.ISO15693_SetOptionFlag_CMD, new byte[] { iso15693Flag })));
 
                                 if (m_Offset.BlockByteOffset != 0)
                                 {
@@ -294,7 +284,7 @@ namespace Control_RWdemo
                                 break;
                             case ProtocolTypes.ISO15693_v4:
 
-                                TabWriteCmd.Add(new Command("setting ISO15693 Option Flag", m_IntControl.getv4Command(0x50, v4_ISO15693_SetOptionFlag_CMDs, new byte[] { StdParams.SET_byte, iso15693Flag })));
+                                TabWriteCmd.Add(new Command("setting ISO15693 Option Flag", m_IntControl.getv4Command(0x50, WriteCommandBytes.v4_ISO15693_SetOptionFlag_CMDs, new byte[] { StdParams.SET_byte, iso15693Flag })));
 
                                 if (m_Offset.BlockByteOffset != 0)
                                 {

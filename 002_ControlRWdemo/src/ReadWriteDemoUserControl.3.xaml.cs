@@ -182,7 +182,7 @@ namespace Control_RWdemo
                         }
                         if (this.panelScroll.Children.Count == 0)
                         {
-                            AddNewControl(_newMode);
+                            AddNewControl(_newMode, new ControlInfo() { RWLength = 8 });
                         }
                         break;
                     case RwDemoDataMode.ADVANCED:   //We go into ADVANCED mode (only put back DataTypeEnums, cut everything else)

@@ -9,7 +9,7 @@ using microsensys.DevTools.Converter;
 using microsensys.DevTools.DataStructures;
 using microsensys.DevTools.Communication;
 using microsensys.DevTools.Communication.InterfaceControl;
-using microsensys.DevTools.Communication.InterfaceControl.CommandInfo;
+using static microsensys.DevTools.Communication.InterfaceControl.CommandInfo;
 using microsensys.DevTools.Communication.Protocols;
 using Control_RWdemo.HelperClasses;
 using Control_RWdemo.Commands;

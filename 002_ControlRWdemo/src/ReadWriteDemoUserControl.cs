@@ -37,7 +37,7 @@ namespace Control_RWdemo
 
         private bool m_beepEnabled;
 
-        private ReaderInfo m_ReaderInfo;
+        private ReaderInfo m_ReaderInfo = new ReaderInfo();
 
         readonly List<byte> m_localTempBytes;
         readonly List<byte> m_localBytesToComplete;
@@ -108,8 +108,13 @@ namespace Control_RWdemo
         {
             get
             {
-                return "v1.1.7";
+                return StaticStringVersion;
             }
+        }
+
+        public static string StaticStringVersion
+        {
+            get { return "v1.1.7"; }
         }
 
         private string AppName
@@ -172,13 +177,13 @@ namespace Control_RWdemo
             m_DatasetParams = new DatasetParameters(textBox_currentDataset);
             microsensys.DevTools.Tracer.WriteLine("Variables initialized");
            Settings.RWDemoSettings applicationSettings = new Settings.RWDemoSettings();
-            if (!microsensys.DevTools.Serializer.XML.SaveSettings.Load<Settings.RWDemoSettings>(AppName, ref applicationSettings))
+            if (!microsensys.DevTools.Serializer.XML.SaveSettings.Load<Settings.RWDemoSettings>(AppName, out applicationSettings))
             {
                 applicationSettings = new Settings.RWDemoSettings();
             }
             microsensys.DevTools.Tracer.WriteLine("Settings loaded");
             SharedClasses.Settings.DEMOsoft_Settings globalSettings = new SharedClasses.Settings.DEMOsoft_Settings();
-            if (!microsensys.DevTools.Serializer.XML.SaveSettings.Load<SharedClasses.Settings.DEMOsoft_Settings>("iID® DEMOsoft 2020", ref globalSettings))
+            if (!microsensys.DevTools.Serializer.XML.SaveSettings.Load<SharedClasses.Settings.DEMOsoft_Settings>("iID® DEMOsoft 2020", out globalSettings))
             {
                 globalSettings = new SharedClasses.Settings.DEMOsoft_Settings();
             }

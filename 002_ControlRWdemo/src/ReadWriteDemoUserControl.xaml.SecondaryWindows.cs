@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using caltatra.DevTools;
-using caltatra.DevTools.Communication;
-using caltatra.DevTools.Communication.InterfaceControl;
+using microsensys.DevTools;
+using microsensys.DevTools.Communication;
+using microsensys.DevTools.Communication.InterfaceControl;
 using System.Windows;
 using System.Windows.Controls;
 using Control_RWdemo.HelperClasses;
@@ -295,7 +295,7 @@ namespace Control_RWdemo
                                 Button_Clear_Click(null, null);
 
                                 Settings.RWDemoSettings settings;
-                                if (Serializer.XML.LoadFromXML(filenamepath, out settings))
+                                if (microsensys.DevTools.Serializer.XML.LoadFromXML(filenamepath, out settings))
                                 {
                                     Tracer.WriteLine("Config file successfully load");
 
@@ -456,7 +456,7 @@ namespace Control_RWdemo
                         string filenamepath = saveFileDialog.FileName;
                         Settings.RWDemoSettings settings = GetSettings();
 
-                        if (Serializer.XML.SaveToXML(filenamepath, settings))
+                        if (microsensys.DevTools.Serializer.XML.SaveToXML(filenamepath, settings))
                         {
                             m_DatasetParams.LastLoadedFile = saveFileDialog.SafeFileName;
                             textBlock_ConfigFile.Text = saveFileDialog.SafeFileName;

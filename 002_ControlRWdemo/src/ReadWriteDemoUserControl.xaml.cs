@@ -9,6 +9,7 @@ using System.Windows.Controls;
 using Control_RWdemo.Commands;
 using Control_RWdemo.HelperClasses;
 using microsensys.DevTools;
+using iIDv4 = microsensys.DevTools.Communication.Protocols.iIDv4;
 
 #nullable disable
 namespace Control_RWdemo
@@ -18,10 +19,6 @@ namespace Control_RWdemo
   /// </summary>
   public partial class ReadWriteDemoUserControl : UserControl
   {
-    #region Private members
-    private ReaderInfo m_ReaderInfo = new ReaderInfo();
-    #endregion
-
     #region Methods
 
     private List<Command> GetReadOperationCommands(string _operationName, byte[] _uid, string _tagID, int _from, int _length, byte _antenna = 0xFF)

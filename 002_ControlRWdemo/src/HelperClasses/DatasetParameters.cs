@@ -18,7 +18,7 @@ namespace Control_RWdemo.HelperClasses
         public List<InitToolDataset> DatasetList;
         uint m_datasetPointer;
         /// <summary>
-        /// The getter returns the stored value only while it is below the list count, and 0
+        /// The getter returns the stored value while it is at most the list count (1..Count), and 0
         /// otherwise. The setter ignores 0 and also ignores a null or empty list. It stores values
         /// up to and including the count.
         /// </summary>
@@ -26,7 +26,7 @@ namespace Control_RWdemo.HelperClasses
         {
             get
             {
-                if (DatasetList != null && m_datasetPointer < DatasetList.Count)
+                if (DatasetList != null && m_datasetPointer <= DatasetList.Count)
                     return m_datasetPointer;
                 return 0;
             }

@@ -1,12 +1,12 @@
 /*
- * Holds the state of a PicoTAG run: active flag, last result code, 32k flag and operation; Reset
- * restores defaults but leaves IsActive unchanged.
+ * Holds the state of a PicoTAG run: active flag, last result code, 32k flag and operation; IsActive
+ * is true while an operation is set, and Reset clears it with the other defaults.
  */
 namespace Control_RWdemo.HelperClasses
 {
     public class PicoTagParameters
     {
-        public bool IsActive;
+        public bool IsActive { get { return Operation != RWOperations.NULL; } }
         public int LastResult;
         public bool Is32k;
         public RWOperations Operation;

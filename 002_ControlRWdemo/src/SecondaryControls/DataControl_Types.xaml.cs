@@ -1136,7 +1136,6 @@ namespace Control_RWdemo.SecondaryControls
                     switch (this.m_DataType)
                     {
                         case HelperClasses.DataTypeEnum.num_byte:
-                        case HelperClasses.DataTypeEnum.num_sbyte:
                             {
                                 byte val;
                                 if (this.textBox_Data.Text.Length > 0 && byte.TryParse(this.textBox_Data.Text, out val))
@@ -1144,8 +1143,26 @@ namespace Control_RWdemo.SecondaryControls
                             }
                             break;
 
-                        case HelperClasses.DataTypeEnum.num_ushort:
+                        case HelperClasses.DataTypeEnum.num_sbyte:
+                            {
+                                sbyte val;
+                                if (this.textBox_Data.Text.Length > 0 && sbyte.TryParse(this.textBox_Data.Text, out val))
+                                    result.Add((byte)val);
+                            }
+                            break;
+
                         case HelperClasses.DataTypeEnum.num_short:
+                            {
+                                short val;
+                                if (this.textBox_Data.Text.Length > 0 && short.TryParse(this.textBox_Data.Text, out val))
+                                {
+                                    result.Add((byte)((val & 0xFF00) >> 8));
+                                    result.Add((byte)(val & 0xFF));
+                                }
+                            }
+                            break;
+
+                        case HelperClasses.DataTypeEnum.num_ushort:
                             {
                                 ushort val;
                                 if (this.textBox_Data.Text.Length > 0 && ushort.TryParse(this.textBox_Data.Text, out val))
@@ -1156,8 +1173,20 @@ namespace Control_RWdemo.SecondaryControls
                             }
                             break;
 
-                        case HelperClasses.DataTypeEnum.num_uint:
                         case HelperClasses.DataTypeEnum.num_int:
+                            {
+                                int val;
+                                if (this.textBox_Data.Text.Length > 0 && int.TryParse(this.textBox_Data.Text, out val))
+                                {
+                                    result.Add((byte)(val >> 24));
+                                    result.Add((byte)((val & 0xFF0000) >> 16));
+                                    result.Add((byte)((val & 0xFF00) >> 8));
+                                    result.Add((byte)(val & 0xFF));
+                                }
+                            }
+                            break;
+
+                        case HelperClasses.DataTypeEnum.num_uint:
                             {
                                 uint val;
                                 if (this.textBox_Data.Text.Length > 0 && uint.TryParse(this.textBox_Data.Text, out val))
@@ -1170,8 +1199,18 @@ namespace Control_RWdemo.SecondaryControls
                             }
                             break;
 
-                        case HelperClasses.DataTypeEnum.num_ulong:
                         case HelperClasses.DataTypeEnum.num_long:
+                            {
+                                long val;
+                                if (this.textBox_Data.Text.Length > 0 && long.TryParse(this.textBox_Data.Text, out val))
+                                {
+                                    for (int shift = 56; shift >= 0; shift -= 8)
+                                        result.Add((byte)(val >> shift));
+                                }
+                            }
+                            break;
+
+                        case HelperClasses.DataTypeEnum.num_ulong:
                             {
                                 ulong val;
                                 if (this.textBox_Data.Text.Length > 0 && ulong.TryParse(this.textBox_Data.Text, out val))
@@ -1430,8 +1469,9 @@ namespace Control_RWdemo.SecondaryControls
                 case HelperClasses.DataTypeEnum.num_sbyte:
                     {
                         byte val;
+                        sbyte sval;
                         if (this.textBox_Data.Text.Length > 0)
-                            if (!byte.TryParse(this.textBox_Data.Text, out val))
+                            if (this.m_DataType == HelperClasses.DataTypeEnum.num_sbyte ? !sbyte.TryParse(this.textBox_Data.Text, out sval) : !byte.TryParse(this.textBox_Data.Text, out val))
                             {
                                 this.SetError(true);
                                 return;
@@ -1443,8 +1483,9 @@ namespace Control_RWdemo.SecondaryControls
                 case HelperClasses.DataTypeEnum.num_short:
                     {
                         ushort val;
+                        short sval;
                         if (this.textBox_Data.Text.Length > 0)
-                            if (!ushort.TryParse(this.textBox_Data.Text, out val))
+                            if (this.m_DataType == HelperClasses.DataTypeEnum.num_short ? !short.TryParse(this.textBox_Data.Text, out sval) : !ushort.TryParse(this.textBox_Data.Text, out val))
                             {
                                 this.SetError(true);
                                 return;
@@ -1456,8 +1497,9 @@ namespace Control_RWdemo.SecondaryControls
                 case HelperClasses.DataTypeEnum.num_int:
                     {
                         uint val;
+                        int sval;
                         if (this.textBox_Data.Text.Length > 0)
-                            if (!uint.TryParse(this.textBox_Data.Text, out val))
+                            if (this.m_DataType == HelperClasses.DataTypeEnum.num_int ? !int.TryParse(this.textBox_Data.Text, out sval) : !uint.TryParse(this.textBox_Data.Text, out val))
                             {
                                 this.SetError(true);
                                 return;
@@ -1469,8 +1511,9 @@ namespace Control_RWdemo.SecondaryControls
                 case HelperClasses.DataTypeEnum.num_long:
                     {
                         ulong val;
+                        long sval;
                         if (this.textBox_Data.Text.Length > 0)
-                            if (!ulong.TryParse(this.textBox_Data.Text, out val))
+                            if (this.m_DataType == HelperClasses.DataTypeEnum.num_long ? !long.TryParse(this.textBox_Data.Text, out sval) : !ulong.TryParse(this.textBox_Data.Text, out val))
                             {
                                 this.SetError(true);
                                 return;

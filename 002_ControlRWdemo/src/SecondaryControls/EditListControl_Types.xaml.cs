@@ -189,10 +189,12 @@ namespace Control_RWdemo.SecondaryControls
                 case DataTypeEnum.data_fill:
                 case DataTypeEnum.data_skip:
                 case DataTypeEnum.data_string_ASCII:
+                    textBox_Length.Text = string.Format("{0}", _ci.RWLength);
+                    break;
                 case DataTypeEnum.data_string_UTF8:
                 case DataTypeEnum.data_string_UTF16:
                 case DataTypeEnum.data_string_UTF32:
-                    textBox_Length.Text = string.Format("{0}", _ci.RWLength);
+                    textBox_Length.Text = string.Format("{0}", _ci.RWLength / 4);
                     break;
             }
         }
@@ -308,22 +310,22 @@ namespace Control_RWdemo.SecondaryControls
                         break;
 
                     case DataTypeEnum.dateTime_BCD_SSMMHHDDMMYY:
-                        textBlock_DataTypeExample.Text = "2020-01-02 13:15:30 --> 0x200102131530";
-                        textBlock_Exponent.Visibility = Visibility.Hidden;
-                        break;
-
-                    case DataTypeEnum.dateTime_BCD_YYMMDDHHMMSS:
                         textBlock_DataTypeExample.Text = "2020-01-02 13:15:30 --> 0x301513020120";
                         textBlock_Exponent.Visibility = Visibility.Hidden;
                         break;
 
+                    case DataTypeEnum.dateTime_BCD_YYMMDDHHMMSS:
+                        textBlock_DataTypeExample.Text = "2020-01-02 13:15:30 --> 0x200102131530";
+                        textBlock_Exponent.Visibility = Visibility.Hidden;
+                        break;
+
                     case DataTypeEnum.dateTime_BCD_SSMMHHWWDDMMYY:
-                        textBlock_DataTypeExample.Text = "2020-01-02 13:15:30 (Thursday) --> 0x20010204131530";
+                        textBlock_DataTypeExample.Text = "2020-01-02 13:15:30 (Thursday) --> 0x30151304020120";
                         textBlock_Exponent.Visibility = Visibility.Hidden;
                         break;
 
                     case DataTypeEnum.dateTime_BCD_YYMMDDWWHHMMSS:
-                        textBlock_DataTypeExample.Text = "2020-01-02 13:15:30 (Thursday) --> 0x30151304020120";
+                        textBlock_DataTypeExample.Text = "2020-01-02 13:15:30 (Thursday) --> 0x20010204131530";
                         textBlock_Exponent.Visibility = Visibility.Hidden;
                         break;
 

@@ -144,7 +144,7 @@ namespace Control_RWdemo.SecondaryControls
 
 
         /// <summary>
-        /// Drops editors whose data type lies in the range STRING_ASCII to BYTE_ARRAY and whose
+        /// Drops editors whose data type lies in the range data_string_ASCII to data_string_UTF32 and whose
         /// DataLength is 0; other types are kept whatever their length. Matches are gathered first
         /// and removed afterwards, so Children is not changed during the loop. Insert buttons and
         /// the memory grid are left as they are.
@@ -159,7 +159,7 @@ namespace Control_RWdemo.SecondaryControls
                 {
                     EditListControl_Types _pr = _cntrl as EditListControl_Types;
 
-                    if(_pr.DataType >= DataTypeEnum.STRING_ASCII && _pr.DataType <= DataTypeEnum.BYTE_ARRAY)
+                    if(_pr.DataType >= DataTypeEnum.data_string_ASCII && _pr.DataType <= DataTypeEnum.data_string_UTF32)
                     {
                         if(_pr.DataLength == 0)
                         {

@@ -34,8 +34,6 @@ namespace Control_RWdemo.SecondaryControls.HelperControls
         /// <param name="_controls"></param>
         public void SetMemory(EditListControl_Hex[] _controls)
         {
-            Reset();
-
             int _maxTo = 0;
 
             foreach (EditListControl_Hex _cntrl in _controls)
@@ -48,6 +46,7 @@ namespace Control_RWdemo.SecondaryControls.HelperControls
             }
 
             AddNeededControls(_maxTo);
+            Reset();
 
             List<TextBlock> _actual = new List<TextBlock>();
 
@@ -79,8 +78,6 @@ namespace Control_RWdemo.SecondaryControls.HelperControls
         /// <param name="_controls"></param>
         public void SetMemory(EditListControl_Types[] _controls)
         {
-            Reset();
-
             int _maxTo = 0;
 
             foreach (EditListControl_Types _cntrl in _controls)
@@ -92,6 +89,7 @@ namespace Control_RWdemo.SecondaryControls.HelperControls
             }
 
             AddNeededControls(_maxTo);
+            Reset();
 
             for (int _offset = 0; _offset < _maxTo; _offset++)
             {
