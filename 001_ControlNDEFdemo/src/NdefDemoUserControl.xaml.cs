@@ -1681,7 +1681,7 @@ namespace Control_NDEFdemo
 
 						string sep = System.Globalization.CultureInfo.CurrentCulture.TextInfo.ListSeparator;
 
-						using (StreamWriter sw = new StreamWriter(File.Open(filenameMain + timestamp, FileMode.Create), Encoding.UTF8))
+						using (StreamWriter sw = new StreamWriter(System.IO.File.Open(filenameMain + timestamp, FileMode.Create), Encoding.UTF8))
 						{
 							sw.AutoFlush = true;
 
