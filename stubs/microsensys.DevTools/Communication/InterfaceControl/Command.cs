@@ -132,8 +132,7 @@ namespace microsensys.DevTools.Communication.InterfaceControl
     public enum InterfaceType : short
     {
         HF = 1356,
-        UHF = 868,
-        VHL_868 = 868
+        UHF = 868
     }
 
     public enum UHFScanType
