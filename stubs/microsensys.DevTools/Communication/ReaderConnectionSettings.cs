@@ -18,9 +18,9 @@ namespace microsensys.DevTools.Communication
         public string ProfileName { get; set; } = "";
 
         // The simulated reader is reached through no network or CAN link.
-        [XmlIgnore] public bool IsTcpReader { get { return false; } }
-        [XmlIgnore] public bool IsUdpReader { get { return false; } }
-        [XmlIgnore] public bool IsPCanReader { get { return false; } }
+        public bool IsTcpReader { get { return false; } }
+        public bool IsUdpReader { get { return false; } }
+        public bool IsPCanReader { get { return false; } }
 
         private static string GetFile(string _profile)
         {

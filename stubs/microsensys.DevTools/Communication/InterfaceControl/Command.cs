@@ -42,8 +42,8 @@ namespace microsensys.DevTools.Communication.InterfaceControl
         /// <summary>Longest time the reader may take to answer.</summary>
         public class MaxWaitTime : CommandInfo
         {
-            public int Milliseconds { get; private set; }
-            public MaxWaitTime(int _ms) { Milliseconds = _ms; }
+            // the simulated reader answers at once
+            public MaxWaitTime(int _ms) { }
         }
 
         /// <summary>A pause of this length before the command is answered.</summary>
@@ -56,18 +56,17 @@ namespace microsensys.DevTools.Communication.InterfaceControl
         /// <summary>
         /// Repeat: a failed command is sent again, up to MaxFailCounter times, after which Break is
         /// reported. Continue: after that the list goes on; otherwise it ends with FunctionStopped.
+        /// Without ErrorHandling a failed command is reported once and the list goes on.
         /// </summary>
         public class ErrorHandling : CommandInfo
         {
             public bool Repeat { get; private set; }
             public bool Continue { get; private set; }
-            public bool Silent { get; private set; }
 
-            public ErrorHandling(bool _repeat, bool _continue, bool _silent = false)
+            public ErrorHandling(bool _repeat, bool _continue, bool _third = false)
             {
                 Repeat = _repeat;
                 Continue = _continue;
-                Silent = _silent;
             }
         }
     }
