@@ -13,6 +13,7 @@ using Control_RWdemo.Commands;
 using microsensys.DevTools;
 using microsensys.DevTools.Communication;
 using microsensys.DevTools.Communication.InterfaceControl;
+using microsensys.DevTools.Communication.Protocols;
 using microsensys.DevTools.Communication.Protocols.iIDv4;
 using microsensys.DevTools.Converter;
 using microsensys.DevTools.DataStructures;
