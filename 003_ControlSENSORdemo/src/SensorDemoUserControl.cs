@@ -283,7 +283,7 @@ namespace Control_SENSORdemo
                         }
                     }
                     // Only a true result from the serializer counts the file as saved.
-                    bool result = Serializer.XML.SaveToXML<TELIDLogInfo>(_path + @"\" + fileName, li);
+                    bool result = microsensys.DevTools.Serializer.XML.SaveToXML<TELIDLogInfo>(_path + @"\" + fileName, li);
                     if (result)
                     {
                         tmp.Add(fileName);
