@@ -4,8 +4,8 @@ namespace SharedClasses
 {
     public static class UhfRssiHelperClass
     {
-        public const double RssiMin = -90.0;
-        public const double RssiMax = -30.0;
+        private const double RssiMin = -90.0;
+        private const double RssiMax = -30.0;
 
         public static void CalculateRssiValues(byte[] data, out double rssi, out double max, out double min)
         {

@@ -6,7 +6,7 @@ namespace microsensys.DevTools.DataStructures.ISO15459
 {
     public class UID_QCMICS
     {
-        public const string Prefix = "QCMICS";
+        internal const string Prefix = "QCMICS";
 
         public char ProductGroup { get; private set; }
         public char ProductCode { get; private set; }
