@@ -4,7 +4,6 @@ using System.Collections.Generic;
 namespace Control_RWdemo
 {
     using microsensys.DevTools.Communication.InterfaceControl;
-    using microsensys.DevTools.Communication.Protocols.iIDl;
     using microsensys.DevTools.Communication.Protocols.iIDv4;
     using microsensys.DevTools.Converter;
     using System.Windows;
@@ -14,7 +13,6 @@ namespace Control_RWdemo
     using static Control_RWdemo.Commands.WriteCommandBytes;
     using HelperClasses;
     using microsensys.DevTools;
-    using microsensys.DevTools.Communication.Protocols.iIDg;
 
     public partial class ReadWriteDemoUserControl : UserControl
     {
@@ -232,7 +230,7 @@ namespace Control_RWdemo
                         switch (m_IntControl.ConnectionSettings.ProtocolType)
                         {
                             case ProtocolTypes.ISO15693:
-                                TabWriteCmd.Add(new Command("setting ISO15693 Option Flag", m_IntControl.get3000Command(WriteCommandBytes.ISO15693_SetOptionFlag_CMD, new byte[] { iso15693Flag })));
+                                TabWriteCmd.Add(new Command("setting ISO15693 Option Flag", m_IntControl.get3000Command(Commands.WriteCommandBytes.ISO15693_SetOptionFlag_CMD, new byte[] { iso15693Flag })));
 
                                 if (m_Offset.BlockByteOffset != 0)
                                 {
@@ -284,7 +282,7 @@ namespace Control_RWdemo
                                 break;
                             case ProtocolTypes.ISO15693_v4:
 
-                                TabWriteCmd.Add(new Command("setting ISO15693 Option Flag", m_IntControl.getv4Command(0x50, WriteCommandBytes.v4_ISO15693_SetOptionFlag_CMDs, new byte[] { StdParams.SET_byte, iso15693Flag })));
+                                TabWriteCmd.Add(new Command("setting ISO15693 Option Flag", m_IntControl.getv4Command(0x50, Commands.WriteCommandBytes.v4_ISO15693_SetOptionFlag_CMDs, new byte[] { StdParams.SET_byte, iso15693Flag })));
 
                                 if (m_Offset.BlockByteOffset != 0)
                                 {

@@ -1,7 +1,6 @@
 using microsensys.DevTools;
 using microsensys.DevTools.Communication;
 using microsensys.DevTools.Communication.InterfaceControl;
-using microsensys.DevTools.Utils;
 using SharedClasses;
 using SharedControls;
 using System;

@@ -4,9 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 
 using SharedClasses;
-using microsensys.DevTools.DataObjects;
 using System.Xml.Serialization;
-using microsensys.DevTools.Loggers;
 using Control_RWdemo.SecondaryControls;
 using Control_RWdemo.SecondaryWindows;
 using Control_RWdemo.HelperClasses;

@@ -15,8 +15,6 @@ using Control_RWdemo.HelperClasses;
 using Control_RWdemo.Commands;
 using Control_RWdemo.SecondaryControls;
 using Control_RWdemo.SecondaryWindows;
-using microsensys.DevTools.SystemInformation;
-using microsensys.DevTools.GUI_Helpers.ErrorMessageBox;
 using Control_RWdemo.Help;
 using Control_RWdemo.Settings;
 using SharedClasses;

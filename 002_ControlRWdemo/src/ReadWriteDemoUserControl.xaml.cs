@@ -1,6 +1,5 @@
 using microsensys.DevTools.Communication.InterfaceControl;
 using microsensys.DevTools.Communication.Protocols;
-using microsensys.DevTools.Communication.Protocols.IntegratedProtocol;
 using microsensys.DevTools.Converter;
 using SharedClasses;
 using System;
