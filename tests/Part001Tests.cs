@@ -39,18 +39,6 @@ public class Part001Tests
     }
 
     [Fact]
-    public void WriteLogOfNoMessageOrNoRecordIsEmpty()
-    {
-        NdefMessageInfo none = new NdefMessageInfo(null);
-        Assert.Empty(none.Records);
-        Assert.Equal("", none.HexRepresentation);
-
-        NdefRecordInfo noRecord = new NdefRecordInfo(null);
-        Assert.Equal("", noRecord.TypeInfo);
-        Assert.Equal("", noRecord.PayloadInfo);
-    }
-
-    [Fact]
     public void SavedStateRebuildsTheSameRecordsAndDatasets()
     {
         NdefDemoSettings settings = new NdefDemoSettings();

@@ -195,6 +195,7 @@ namespace Control_RWdemo
 
                         _cmd.Bytes.Clear();
                         _cmd.Bytes.AddRange(m_IntControl.get3000Command(cmd, m_localTempBytes.ToArray()));
+                        bytes = new List<byte>(_cmd.Bytes);
 
                         m_Offset.BlockByteOffset = 0;
                         m_localTempBytes.Clear();
@@ -223,6 +224,7 @@ namespace Control_RWdemo
 
                         _cmd.Bytes.Clear();
                         _cmd.Bytes.AddRange(m_IntControl.getv4Command(cmd, id, m_localTempBytes.ToArray()));
+                        bytes = new List<byte>(_cmd.Bytes);
 
                         m_Offset.BlockByteOffset = 0;
                         m_localTempBytes.Clear();

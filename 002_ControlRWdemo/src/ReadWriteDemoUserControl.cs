@@ -594,6 +594,9 @@ namespace Control_RWdemo
                             }
                             break;
 
+                        case 0x00:
+                            break;
+
                         default:
                             if (m_threadOperation == ReaderOperations.READING_TAG)
                             {

@@ -61,8 +61,6 @@ namespace SharedClasses
         public int AntNumber { get; set; }
         public double Value { get; set; }
 
-        public RssiValueInfo() { }
-
         public RssiValueInfo(int antNumber, double value)
         {
             AntNumber = antNumber;

@@ -86,13 +86,11 @@ namespace microsensys.DevTools.Communication
 
     public enum InterfaceType : short
     {
-        HF = 1356,
         VHL_868 = 868
     }
 
     public enum interfaceTypes
     {
-        type_hf = 1356,
         type_uhf = 868
     }
 

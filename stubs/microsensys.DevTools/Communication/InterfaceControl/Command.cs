@@ -101,7 +101,6 @@ namespace microsensys.DevTools.Communication.InterfaceControl
 
     public enum ReaderState
     {
-        NotConnected = 0,
         UnknownReader = 1,
         UNKNOWN_READER = UnknownReader,
         Ready = 2

@@ -145,6 +145,10 @@ namespace microsensys.DevTools.Communication.InterfaceControl
                     result = m_reader.Answer(cmd.Bytes.ToArray(), out data);
                 }
 
+                // the list was canceled or replaced while its command ran: its result is dropped
+                if (generation != Volatile.Read(ref m_generation))
+                    continue;
+
                 CommandInfo.ErrorHandling errorHandling = cmd.ErrorInfo;
                 if (result == (byte)eCommandResult.Success || errorHandling == null || !errorHandling.Repeat)
                 {

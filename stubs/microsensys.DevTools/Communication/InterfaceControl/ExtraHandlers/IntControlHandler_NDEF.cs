@@ -248,7 +248,8 @@ namespace microsensys.DevTools.Communication.InterfaceControl.ExtraHandlers
                     Finish(null);
                     return;
                 }
-                WritingProgressChanged?.Invoke(this, ++m_writesDone, m_writesTotal);
+                m_writesDone++;
+                WritingProgressChanged?.Invoke(this, m_writesDone, m_writesTotal);
                 if (m_writesDone == m_writesTotal)
                     Finish(m_message);
             }
