@@ -314,6 +314,7 @@ namespace Control_RWdemo
 
                         _cmd.Bytes.Clear();
                         _cmd.Bytes.AddRange(m_IntControl.get3000Command(cmd, m_localBytesToComplete.ToArray()));
+                        bytes = new List<byte>(_cmd.Bytes);
 
                         m_Offset.BlockByteOffset = 0;
                         m_Offset.NumBytesToCopy = 0;
