@@ -1,6 +1,6 @@
-// Stand-in for the RFID reader and its field: an HF reader with one antenna in normal mode and one
-// transponder, read at start from SimulatedField.xml beside this assembly. It reads back the frames
-// built by Protocols.Frames and answers them; block writes and locks are kept while the program runs.
+// Stand-in for the RFID reader and its field: a reader with one antenna in normal mode and one HF or
+// UHF transponder, read at start from SimulatedField.xml beside this assembly. It reads back the frames
+// built by Protocols.Frames and answers them; block and word writes and locks are kept while the program runs.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -37,18 +37,26 @@ namespace microsensys.DevTools.Communication.InterfaceControl
             { HF_CMDs.ReadUID_iIDG, "iIDG" }, { LEGIC_CMDs.ReadUID_LEGIC_RF, "LEGIC" }
         };
 
+        // the answer of a command addressed to a UII that is not in the field
+        private static readonly byte[] s_notFound = new byte[0];
+
         private readonly object m_lock = new object();
 
         internal int ReaderId { get; private set; }
         private readonly byte[] m_hardwareInfo;
         private readonly byte m_antennas;
         private readonly Dictionary<int, byte> m_config = new Dictionary<int, byte>();
+        private readonly byte[] m_rssi;
 
         private readonly string m_family;
         private readonly byte[] m_uid;
         private readonly int m_blockSize;
         private readonly byte[][] m_blocks;
         private readonly bool[] m_locked;
+        private readonly byte[] m_pc;
+        private readonly byte[] m_uii;
+        private readonly Dictionary<int, byte[]> m_banks = new Dictionary<int, byte[]>();
+        private readonly HashSet<int> m_lockedBanks = new HashSet<int>();
         private readonly byte[] m_identification;
         private readonly List<byte[]> m_sensorValues = new List<byte[]>();
         private int m_nextSensorValue;
@@ -73,29 +81,56 @@ namespace microsensys.DevTools.Communication.InterfaceControl
             m_config[0x1E] = Hex(reader, "Mode")[0];
             m_config[0x0C] = Hex(reader, "ButtonMode")[0];
             m_config[0x1D] = Hex(reader, "AutoOff")[0];
+            // UHF parameters (0xE3 from address 0x140): bit 0 of the first byte = RSSI supported;
+            // the inventory then reports the RSSI as a signed 16-bit value in 0.1 dBm
+            string rssi = (string)reader.Attribute("Rssi");
+            if (rssi != null)
+            {
+                short tenths = (short)Math.Round(double.Parse(rssi, CultureInfo.InvariantCulture) * 10);
+                m_rssi = new[] { (byte)(tenths >> 8), (byte)tenths };
+                m_config[0x140] = 0x01;
+            }
 
             XElement tag = root.Element("Transponder");
             if (tag == null)
                 return;
             m_family = (string)tag.Attribute("Family");
-            m_uid = Hex(tag, "Uid");
-            m_blockSize = int.Parse((string)tag.Attribute("BlockSize"));
-            int blockCount = int.Parse((string)tag.Attribute("BlockCount"));
-            m_blocks = new byte[blockCount][];
-            m_locked = new bool[blockCount];
-            for (int i = 0; i < blockCount; i++)
-                m_blocks[i] = new byte[m_blockSize];
-            foreach (XElement block in tag.Elements("Block"))
+            if (m_family == "UHF")
             {
-                int number = int.Parse((string)block.Attribute("Number"));
-                byte[] content = ParseHex(block.Value);
-                Array.Copy(content, m_blocks[number], Math.Min(content.Length, m_blockSize));
-                m_locked[number] = (bool?)block.Attribute("Locked") ?? false;
+                m_pc = Hex(tag, "Pc");
+                m_uii = Hex(tag, "Uii");
+                foreach (XElement bank in tag.Elements("Bank"))
+                {
+                    int number = int.Parse((string)bank.Attribute("Number"));
+                    byte[] content = ParseHex(bank.Value);
+                    m_banks[number] = new byte[2 * int.Parse((string)bank.Attribute("Words"))];
+                    Array.Copy(content, m_banks[number], Math.Min(content.Length, m_banks[number].Length));
+                    if ((bool?)bank.Attribute("Locked") ?? false)
+                        m_lockedBanks.Add(number);
+                }
+            }
+            else
+            {
+                m_uid = Hex(tag, "Uid");
+                m_blockSize = int.Parse((string)tag.Attribute("BlockSize"));
+                int blockCount = int.Parse((string)tag.Attribute("BlockCount"));
+                m_blocks = new byte[blockCount][];
+                m_locked = new bool[blockCount];
+                for (int i = 0; i < blockCount; i++)
+                    m_blocks[i] = new byte[m_blockSize];
+                foreach (XElement block in tag.Elements("Block"))
+                {
+                    int number = int.Parse((string)block.Attribute("Number"));
+                    byte[] content = ParseHex(block.Value);
+                    Array.Copy(content, m_blocks[number], Math.Min(content.Length, m_blockSize));
+                    m_locked[number] = (bool?)block.Attribute("Locked") ?? false;
+                }
             }
             XElement sensor = tag.Element("Sensor");
             if (sensor != null)
             {
-                m_identification = Hex(sensor, "IdentificationPrefix").Concat(m_uid).Concat(Hex(sensor, "IdentificationSuffix")).ToArray();
+                if (m_uid != null)
+                    m_identification = Hex(sensor, "IdentificationPrefix").Concat(m_uid).Concat(Hex(sensor, "IdentificationSuffix")).ToArray();
                 foreach (XElement value in sensor.Elements("Value"))
                     m_sensorValues.Add(ParseHex(value.Value));
             }
@@ -121,7 +156,9 @@ namespace microsensys.DevTools.Communication.InterfaceControl
             lock (m_lock)
             {
                 byte[] answer = (_frame.Length > 0 && _frame[0] == Frames.StartV4) ? AnswerV4(_frame) : Answer3000(_frame);
-                _data = (answer == null) ? null : new List<byte>(answer);
+                _data = (answer == null || answer == s_notFound) ? null : new List<byte>(answer);
+                if (answer == s_notFound)
+                    return (byte)eCommandResult.TransponderNotFound;
                 return (answer == null) ? (byte)ErrorCodeInterface.NoAnswerReceived : (byte)eCommandResult.Success;
             }
         }
@@ -153,8 +190,8 @@ namespace microsensys.DevTools.Communication.InterfaceControl
                         return null;
                     if (param[0] == 0xFC)
                         return m_identification;
-                    if (param[0] == 0xFF && m_sensorValues.Count > 0)
-                        return m_sensorValues[m_nextSensorValue++ % m_sensorValues.Count];
+                    if (param[0] == 0xFF)
+                        return NextSensorValue();
                     return null;
                 case 0x21: // ISO 15693 option flag
                     return IsIso15693 ? new byte[0] : null;
@@ -206,7 +243,63 @@ namespace microsensys.DevTools.Communication.InterfaceControl
                 if (id.SequenceEqual(HF_CMDs.LockBlock_ISO15693))
                     return LockBlock(param[1]);
             }
+            if (group == 0x30 && m_uii != null)
+            {
+                if (id.SequenceEqual(UHF_CMDs.ReadEPCCode))
+                    return Inventory(param);
+                // addressed to a UII: ReadWords {flags, bank, address (3 bytes), word count, UII},
+                // WriteWord {0, bank, address (3 bytes), word (2 bytes), UII}, ReadTemperature {1, 1, UII}
+                int uiiOffset = id.SequenceEqual(UHF_CMDs.ReadWords) ? 6 : id.SequenceEqual(UHF_CMDs.WriteWord) ? 7 : id.SequenceEqual(UHF_CMDs.ReadTemperature) ? 2 : -1;
+                if (uiiOffset < 0)
+                    return null;
+                if (!param.Skip(uiiOffset).SequenceEqual(m_uii))
+                    return s_notFound;
+                int address = (param[2] << 16) | (param[3] << 8) | param[4];
+                if (uiiOffset == 6)
+                    return ReadWords(param[1], address, param[5]);
+                if (uiiOffset == 7)
+                    return WriteWord(param[1], address, new[] { param[5], param[6] });
+                return NextSensorValue();
+            }
             return null;
+        }
+
+        /// <summary>
+        /// Inventory. Params {GET}: [count 1, length, UII]. Params {9, 1 (, flags)}: [antenna count 1, antenna 1, count 1,
+        /// length, RSSI (flags bit 2, if the reader has RSSI), PC (flags bit 0), UII].
+        /// </summary>
+        private byte[] Inventory(byte[] _param)
+        {
+            if (_param[0] != 9)
+                return new byte[] { 1, (byte)m_uii.Length }.Concat(m_uii).ToArray();
+            byte flags = (_param.Length > 2) ? _param[2] : (byte)0;
+            List<byte> record = new List<byte>();
+            if ((flags & 0x04) != 0 && m_rssi != null)
+                record.AddRange(m_rssi);
+            if ((flags & 0x01) != 0)
+                record.AddRange(m_pc);
+            record.AddRange(m_uii);
+            return new byte[] { 1, 1, 1, (byte)record.Count }.Concat(record).ToArray();
+        }
+
+        private byte[] ReadWords(int _bank, int _address, int _count)
+        {
+            if (!m_banks.ContainsKey(_bank) || 2 * (_address + _count) > m_banks[_bank].Length)
+                return null;
+            return m_banks[_bank].Skip(2 * _address).Take(2 * _count).ToArray();
+        }
+
+        private byte[] WriteWord(int _bank, int _address, byte[] _word)
+        {
+            if (!m_banks.ContainsKey(_bank) || m_lockedBanks.Contains(_bank) || 2 * _address + 2 > m_banks[_bank].Length)
+                return null;
+            Array.Copy(_word, 0, m_banks[_bank], 2 * _address, 2);
+            return new byte[0];
+        }
+
+        private byte[] NextSensorValue()
+        {
+            return (m_sensorValues.Count > 0) ? m_sensorValues[m_nextSensorValue++ % m_sensorValues.Count] : null;
         }
 
         private bool IsIso15693
