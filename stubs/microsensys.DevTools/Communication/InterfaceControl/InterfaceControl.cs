@@ -68,7 +68,8 @@ namespace microsensys.DevTools.Communication.InterfaceControl
         {
             lock (m_lock)
             {
-                bool running = m_commands != null && m_index < m_commands.Count;
+                // a cancel from outside the worker (the user's Stop) reports "STOPPED"; the worker's own handler keeps the command's name
+                bool running = m_commands != null && m_index < m_commands.Count && Thread.CurrentThread == m_thread;
                 m_canceledName = running ? m_commands[m_index].Name : "STOPPED";
                 m_commands = null;
                 m_generation++;
