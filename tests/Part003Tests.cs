@@ -25,6 +25,10 @@ public class Part003Tests
 
         Assert.Throws<ArgumentException>(() => SensorMeasurement.ParseFromTelid200Raw(new byte[] { 0x50, 1, (byte)'Y', 1 }));
         Assert.Throws<ArgumentException>(() => SensorMeasurement.ParseFromTelid200Raw(new byte[] { 0x51, 1, (byte)'X', 1 }));
+        // A header announcing no values per measurement gives the announced measurements, empty, and returns.
+        var noValues = System.Threading.Tasks.Task.Run(() => SensorMeasurement.ParseFromTelid200Raw(new byte[] { 0x51, 1, (byte)'Y', 0 }.Concat(T200Item("1Y", 20.5f)).ToArray()));
+        Assert.True(noValues.Wait(5000));
+        Assert.Empty(Assert.Single(noValues.Result).Values);
     }
 
     [Fact]

@@ -598,7 +598,7 @@ namespace Control_NDEFdemo
 						catch (Exception ex)
 						{
 							MessageBox.Show(WindowOwner, "Error loading Dataset File");
-							m_DatasetParams.DatasetList.Clear();
+							m_DatasetParams.DatasetList = new List<InitToolDataset>();
 							Tracer.WriteLine(ex.ToString());
 							Tracer.WriteLine(ex.StackTrace);
 						}
@@ -1079,7 +1079,7 @@ namespace Control_NDEFdemo
 					}
 					Dispatcher.Invoke(() =>
 					{
-						if (panelScroll.Children.Count > 0)
+						if ((panelScroll.Children.Count > 0) && (this.GetNdefMessage() != null))
 						{
 							//check existing Records
 							NdefMessageTlv.NDEF_Record[] prevRecords = this.GetNdefMessage().GetRecords();

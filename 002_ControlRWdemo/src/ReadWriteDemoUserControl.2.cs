@@ -590,7 +590,7 @@ namespace Control_RWdemo
             {
                 #region PICOTAG
                 case "reading PicoTAG config block (3)":
-                    m_PicoTagParams.Is32k = (e.Data[6] & (byte)(0x20)) != 0;
+                    m_PicoTagParams.Is32k = (e.Data[5] & (byte)(0x20)) != 0;
                     break;
                 #endregion PICOTAG
 

@@ -66,13 +66,13 @@ namespace Control_RWdemo
 
                         if (m_Offset.BlockByteOffset != 0)
                         {
-                            TabWriteCmd.Add(new Command("reading offset bytes", m_IntControl.get3000Command(PicoTAG_ReadBlock8_CMD, new byte[] { pageByte, (byte)currentblock })));
+                            TabWriteCmd.Add(new Command("reading offset bytes", m_IntControl.get3000Command(PicoTAG_ReadBlock8_CMD, new byte[] { (currentblock > 255) ? (Byte)(pageByte | blockType) : pageByte, (byte)((currentblock > 255) ? currentblock - 256 + 3 : currentblock) })));
                         }
                         if (((m_Offset.BlockByteOffset + _length) % 8) != 0)
                         {
                             if (TabWriteCmd.Count < 2 || endBlock != currentblock)
                             {
-                                TabWriteCmd.Add(new Command("reading bytes to complete block", m_IntControl.get3000Command(PicoTAG_ReadBlock8_CMD, new byte[] { pageByte, (byte)endBlock })));
+                                TabWriteCmd.Add(new Command("reading bytes to complete block", m_IntControl.get3000Command(PicoTAG_ReadBlock8_CMD, new byte[] { (endBlock > 255) ? (Byte)(pageByte | blockType) : pageByte, (byte)((endBlock > 255) ? endBlock - 256 + 3 : endBlock) })));
                             }
                             m_Offset.CompleteLastBlockToWrite = true;
                             m_Offset.NumBytesToComplete = 8 - (m_Offset.BlockByteOffset + _length) % 8;

@@ -124,7 +124,7 @@ namespace Control_RWdemo
                     temp.Add(false);
                 }
 
-                byte startedBlock = (byte)(_from / singleBlockLength);
+                byte startedBlock = (byte)(_from / singleBlockLength + tagOffset);
                 while (temp.Count > 0)
                 {
                     foreach (bool b in temp.GetRange(0, singleBlockLength).ToArray())
@@ -155,9 +155,9 @@ namespace Control_RWdemo
 
                 searchEndBlockTotal += tagOffset;
 
-                for (byte i = (byte)startBlock; i <= searchEndBlockTotal; i++)
+                for (int i = startBlock; i <= searchEndBlockTotal; i++)
                 {
-                    listLockBlocks.Add(i);
+                    listLockBlocks.Add((byte)i);
                 }
             }
 

@@ -581,6 +581,7 @@ namespace Control_RWdemo
                                         ProcessCompleted();
                                     }
                                 }
+                                m_failCounter++;
                                 break;
                             }
 

@@ -409,7 +409,7 @@ namespace Control_RWdemo
                         catch (Exception ex)
                         {
                             MessageBox.Show(WindowOwner, "Error loading Dataset File");
-                            m_DatasetParams.DatasetList.Clear();
+                            m_DatasetParams.DatasetList = new List<InitToolDataset>();
 
                             Tracer.WriteLine(ex.ToString());
                             Tracer.WriteLine(ex.StackTrace);

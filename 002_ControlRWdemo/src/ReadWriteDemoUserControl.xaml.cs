@@ -159,16 +159,16 @@ namespace Control_RWdemo
               case Protocol_Types.ProtocolType_3000:
                 {
                   commandList.Add(new Command("setting ISO15693 Option Flag", m_IntControl.get3000Command(ReadCommandBytes.ISO15693_SetOptionFlag_CMD, new byte[] { blockTypeFlag })));
-                  for (byte j = (byte)fromBlock; j <= (byte)toBlock; j++)
+                  for (int j = fromBlock; j <= toBlock; j++)
                   {
-                    commandList.Add(new Command("reading ISO15693 block", m_IntControl.get3000Command(ReadCommandBytes.ISO15693_ReadBlock_CMD, new byte[] { j })));
+                    commandList.Add(new Command("reading ISO15693 block", m_IntControl.get3000Command(ReadCommandBytes.ISO15693_ReadBlock_CMD, new byte[] { (byte)j })));
                   }
                 }
                 break;
               case Protocol_Types.ProtocolType_iIDBUS:
                 {
                   commandList.Add(new Command("setting ISO15693 Option Flag", m_IntControl.getv4Command(0x50, ReadCommandBytes.v4_ISO15693_SetOptionFlag_CMDs, new byte[] { iIDv4.StdParams.SET_byte, blockTypeFlag })));
-                  for (byte j = (byte)fromBlock; j <= toBlock; j++)
+                  for (int j = fromBlock; j <= toBlock; j++)
                   {
                     commandList.Add(new Command("reading ISO15693 block", m_IntControl.getv4Command(0x50, ReadCommandBytes.v4_ISO15693_ReadBlock_CMDs, new byte[] { iIDv4.StdParams.GET_byte, (byte)(j) })));
                   }
@@ -194,9 +194,9 @@ namespace Control_RWdemo
             {
               case Protocol_Types.ProtocolType_3000:
                 {
-                  for (byte j = (byte)fromBlock; j <= toBlock; j++)
+                  for (int j = fromBlock; j <= toBlock; j++)
                   {
-                    commandList.Add(new Command("reading iID-G block 16", m_IntControl.get3000Command(ReadCommandBytes.IIDG_ReadBlock16_CMD, new byte[] { 0x00, j })));
+                    commandList.Add(new Command("reading iID-G block 16", m_IntControl.get3000Command(ReadCommandBytes.IIDG_ReadBlock16_CMD, new byte[] { 0x00, (byte)j })));
                   }
                   m_PicoTagParams.LastResult = 0xFF;
                   m_PicoTagParams.Is32k = false;

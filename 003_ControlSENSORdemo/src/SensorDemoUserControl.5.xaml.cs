@@ -84,7 +84,7 @@ namespace Control_SENSORdemo
                             throw new Exception("Wrong length! Should be at least 2");
                         }
 
-                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(1, 0, hostControl.TELID_DIN_ProductInfo);
+                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(1, 0, hostControl?.TELID_DIN_ProductInfo);
                         if (hostControl == null) return;
                         temp = (UInt16)((_response[0] * 256 + _response[1]) & 0x3FF);
                         {
@@ -115,7 +115,7 @@ namespace Control_SENSORdemo
                             throw new Exception("Wrong length! Should be at least 2");
                         }
 
-                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(1, 0, hostControl.TELID_DIN_ProductInfo);
+                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(1, 0, hostControl?.TELID_DIN_ProductInfo);
                         if (hostControl == null) return;
 
                         UInt32 u32 = (UInt32)(_response[0] * 256) + _response[1];
@@ -170,7 +170,7 @@ namespace Control_SENSORdemo
                             throw new Exception("Wrong length! Should be at least 2");
                         }
 
-                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(1, 1, hostControl.TELID_DIN_ProductInfo);
+                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(1, 1, hostControl?.TELID_DIN_ProductInfo);
                         if (hostControl == null) return;
                         UInt32 u32 = (UInt32)(_response[0] * 256) + _response[1];
 
@@ -230,7 +230,7 @@ namespace Control_SENSORdemo
                         if (_response[0] != 0x01 || _response[1] != 0xfb) return;
 
                         // get options for rounding
-                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(1, 2, hostControl.TELID_DIN_ProductInfo);
+                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(1, 2, hostControl?.TELID_DIN_ProductInfo);
                         if (hostControl == null) return;
 
                         // extract value as 16bit signed
@@ -324,7 +324,7 @@ namespace Control_SENSORdemo
                         }
 
                         // get options for rounding
-                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(1, 0, hostControl.TELID_DIN_ProductInfo);
+                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(1, 0, hostControl?.TELID_DIN_ProductInfo);
                         if (hostControl == null || hostControl.Calibration == null)
                         {
                             return;
@@ -381,7 +381,7 @@ namespace Control_SENSORdemo
                         Tracer.WriteLine(HEXString.FromByteArray(_response, " "));
 
                         // get options for rounding
-                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(5, 0, hostControl.TELID_DIN_ProductInfo);
+                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(5, 0, hostControl?.TELID_DIN_ProductInfo);
                         if (hostControl == null) return;
 
                         // extract value as 16bit signed
@@ -422,7 +422,7 @@ namespace Control_SENSORdemo
                         }
 
                         // get options for rounding
-                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(1, 2, hostControl.TELID_DIN_ProductInfo);
+                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(1, 2, hostControl?.TELID_DIN_ProductInfo);
                         if (hostControl == null) return;
 
                         // extract value as 16bit signed
@@ -467,7 +467,7 @@ namespace Control_SENSORdemo
                         }
 
                         // get options for rounding
-                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(1, 2, hostControl.TELID_DIN_ProductInfo);
+                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(1, 2, hostControl?.TELID_DIN_ProductInfo);
                         if (hostControl == null) return;
 
                         try
@@ -521,7 +521,7 @@ namespace Control_SENSORdemo
                         }
 
                         // get options for rounding
-                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(5, 2, hostControl.TELID_DIN_ProductInfo);
+                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(5, 2, hostControl?.TELID_DIN_ProductInfo);
                         if (hostControl == null) return;
 
                         try
@@ -564,7 +564,7 @@ namespace Control_SENSORdemo
                         }
 
                         // get options for rounding
-                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(5, 2, hostControl.TELID_DIN_ProductInfo);
+                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(5, 2, hostControl?.TELID_DIN_ProductInfo);
                         if (hostControl == null) return;
 
                         // two 16bit signed ints, first is ADC value, second is NTC value
@@ -617,7 +617,7 @@ namespace Control_SENSORdemo
                         }
 
                         // get options for rounding
-                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(5, 2, hostControl.TELID_DIN_ProductInfo);
+                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(5, 2, hostControl?.TELID_DIN_ProductInfo);
                         if (hostControl == null) return;
 
                         // extract signed 12Bit channel from Two's complement
@@ -669,7 +669,7 @@ namespace Control_SENSORdemo
                         }
 
                         // get options for rounding
-                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(9, 2, hostControl.TELID_DIN_ProductInfo);
+                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(9, 2, hostControl?.TELID_DIN_ProductInfo);
                         if (hostControl == null) return;
 
                         try
@@ -722,7 +722,7 @@ namespace Control_SENSORdemo
                             }
 
                             // get options for rounding
-                            DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(1, 2, hostControl.TELID_DIN_ProductInfo);
+                            DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(1, 2, hostControl?.TELID_DIN_ProductInfo);
                             if (hostControl != null)
                             {
                                 try
@@ -804,7 +804,7 @@ namespace Control_SENSORdemo
                             return;// sid == 0x80 is for TELID432.R errata IC if acc signal is sent
                         }
                         // get options for rounding
-                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(9, 2, hostControl.TELID_DIN_ProductInfo);
+                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(9, 2, hostControl?.TELID_DIN_ProductInfo);
                         if (hostControl == null || hostControl.Calibration == null
                             || !(hostControl.Calibration is BME280CalibrationValues)) return;
                         BME280CalibrationValues CAL = hostControl.Calibration as BME280CalibrationValues;
@@ -928,7 +928,7 @@ namespace Control_SENSORdemo
                         }
 
                         // get options for rounding
-                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(2, 1, hostControl.TELID_DIN_ProductInfo);
+                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(2, 1, hostControl?.TELID_DIN_ProductInfo);
                         if (hostControl == null) return;
 
                         try
@@ -976,7 +976,7 @@ namespace Control_SENSORdemo
                         }
 
                         // get options for rounding
-                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(2, 2, hostControl.TELID_DIN_ProductInfo);
+                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(2, 2, hostControl?.TELID_DIN_ProductInfo);
                         if (hostControl == null) return;
 
                         try
@@ -1025,7 +1025,7 @@ namespace Control_SENSORdemo
                         }
 
                         // get options for rounding
-                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(2, 1, hostControl.TELID_DIN_ProductInfo);
+                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(2, 1, hostControl?.TELID_DIN_ProductInfo);
                         if (hostControl == null) return;
 
                         try
@@ -1074,7 +1074,7 @@ namespace Control_SENSORdemo
                         }
 
                         // get options for rounding
-                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(2, 2, hostControl.TELID_DIN_ProductInfo);
+                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(2, 2, hostControl?.TELID_DIN_ProductInfo);
                         if (hostControl == null) return;
 
                         try
@@ -1130,7 +1130,7 @@ namespace Control_SENSORdemo
                             = (int)Math.Pow(2, ((_response[4] & 0xC0) >> 6));
 
                         // get options for rounding
-                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(5, 3, hostControl.TELID_DIN_ProductInfo);
+                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(5, 3, hostControl?.TELID_DIN_ProductInfo);
                         if (hostControl == null) return;
 
                         // extract value as 16bit signed
@@ -1185,6 +1185,7 @@ namespace Control_SENSORdemo
                         Tracer.WriteLine(HEXString.FromByteArray(_response, " "));
 
                         // backup temp bytes
+                        if (hostControl == null) return;
                         hostControl.T44x_TempBytes = new byte[3];
                         Array.Copy(_response, hostControl.T44x_TempBytes, 3);
                     }
@@ -1201,12 +1202,12 @@ namespace Control_SENSORdemo
                         }
                         Tracer.WriteLine(HEXString.FromByteArray(_response, " "));
 
-                        if (hostControl.T44x_TempBytes == null)
+                        if (hostControl != null && hostControl.T44x_TempBytes == null)
                         {
                             throw new Exception("Temp bytes not read!");
                         }
 
-                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(4, 0, hostControl.TELID_DIN_ProductInfo);
+                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(4, 0, hostControl?.TELID_DIN_ProductInfo);
 
                         if (hostControl == null || !(hostControl.Calibration is MSxxxx_CalibrationValues))
                         {
@@ -1287,12 +1288,12 @@ namespace Control_SENSORdemo
                         }
                         Tracer.WriteLine(HEXString.FromByteArray(_response, " "));
 
-                        if (hostControl.T44x_TempBytes == null)
+                        if (hostControl != null && hostControl.T44x_TempBytes == null)
                         {
                             throw new Exception("Temp bytes not read!");
                         }
 
-                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(4, 0, hostControl.TELID_DIN_ProductInfo);
+                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(4, 0, hostControl?.TELID_DIN_ProductInfo);
                         if (hostControl == null || !(hostControl.Calibration is MSxxxx_CalibrationValues)) return;
                         MSxxxx_CalibrationValues cal = hostControl.Calibration as MSxxxx_CalibrationValues;
                         if (!cal.IsValid)
@@ -1367,12 +1368,12 @@ namespace Control_SENSORdemo
                         }
                         Tracer.WriteLine(HEXString.FromByteArray(_response, " "));
 
-                        if (hostControl.T44x_TempBytes == null)
+                        if (hostControl != null && hostControl.T44x_TempBytes == null)
                         {
                             throw new Exception("Temp bytes not read!");
                         }
 
-                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(4, 0, hostControl.TELID_DIN_ProductInfo);
+                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(4, 0, hostControl?.TELID_DIN_ProductInfo);
                         if (hostControl == null || !(hostControl.Calibration is MSxxxx_CalibrationValues))
                         {
                             return;
@@ -1452,12 +1453,12 @@ namespace Control_SENSORdemo
                         }
                         Tracer.WriteLine(HEXString.FromByteArray(_response, " "));
 
-                        if (hostControl.T44x_TempBytes == null)
+                        if (hostControl != null && hostControl.T44x_TempBytes == null)
                         {
                             throw new Exception("Temp bytes not read!");
                         }
 
-                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(4, 0, hostControl.TELID_DIN_ProductInfo);
+                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(4, 0, hostControl?.TELID_DIN_ProductInfo);
                         if (hostControl == null || !(hostControl.Calibration is MSxxxx_CalibrationValues))
                         {
                             return;
@@ -1552,7 +1553,7 @@ namespace Control_SENSORdemo
                             = (int)Math.Pow(2, ((_response[4] & 0xC0) >> 6));
 
                         // get options for rounding
-                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(4, 3, hostControl.TELID_DIN_ProductInfo);
+                        DecimalDigits_UHF RND = m_Settings.GetDecimalDigits_UHF(4, 3, hostControl?.TELID_DIN_ProductInfo);
 
                         if (hostControl != null)
                         {

@@ -443,12 +443,12 @@ namespace iID_DEMOsoft_2020
                 m_LatestOnlineVersion = responseFromServer.Substring(0, lineEnd);
                 m_LatestOnlineVersion_ReleaseNotes = responseFromServer.Substring(lineEnd);
                 // Takes the first group of three numbers, for example "1.1.7" from "v1.1.7".
-                Match mCurrentVersion = Regex.Match(StringVersion, @"([0-9]+).([0-9]+).([0-9]+)");
-                Match mOnlineVersion = Regex.Match(m_LatestOnlineVersion, @"([0-9]+).([0-9]+).([0-9]+)");
+                Match mCurrentVersion = Regex.Match(StringVersion, @"([0-9]+)\.([0-9]+)\.([0-9]+)");
+                Match mOnlineVersion = Regex.Match(m_LatestOnlineVersion, @"([0-9]+)\.([0-9]+)\.([0-9]+)");
                 if (mCurrentVersion.Success && mOnlineVersion.Success)
                 {
-                    string stringCurrentVersion = Regex.Match(StringVersion, @"([0-9]+).([0-9]+).([0-9]+)").Value;
-                    string stringOnlineVersion = Regex.Match(m_LatestOnlineVersion, @"([0-9]+).([0-9]+).([0-9]+)").Value;
+                    string stringCurrentVersion = Regex.Match(StringVersion, @"([0-9]+)\.([0-9]+)\.([0-9]+)").Value;
+                    string stringOnlineVersion = Regex.Match(m_LatestOnlineVersion, @"([0-9]+)\.([0-9]+)\.([0-9]+)").Value;
                     string[] tempCurrent = stringCurrentVersion.Split('.');
                     string[] temp = stringOnlineVersion.Split('.');
 
@@ -458,7 +458,7 @@ namespace iID_DEMOsoft_2020
                     // Equal versions run to the end without setting the flag.
                     for (int i = 0; i < tempCurrent.Length; i++)
                     {
-                        if (temp.Length < i || Int32.Parse(temp[i]) < Int32.Parse(tempCurrent[i]))
+                        if (temp.Length <= i || Int32.Parse(temp[i]) < Int32.Parse(tempCurrent[i]))
                         {
                             break;
                         }

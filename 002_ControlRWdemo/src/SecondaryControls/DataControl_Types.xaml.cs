@@ -666,12 +666,14 @@ namespace Control_RWdemo.SecondaryControls
 
                     default:
                         {
-                            this.textBox_Data.IsEnabled = true;
+                            if (!this.m_isFixedField)
+                                this.textBox_Data.IsEnabled = true;
                         }
                         break;
                 }
 
-                this.buttonClose.IsEnabled = true;
+                if (!this.m_isFixedField)
+                    this.buttonClose.IsEnabled = true;
 
                 if (this.DataType != HelperClasses.DataTypeEnum.data_skip)
                 {
@@ -1557,7 +1559,10 @@ namespace Control_RWdemo.SecondaryControls
                 case HelperClasses.DataTypeEnum.data_string_UTF16:
                 case HelperClasses.DataTypeEnum.data_string_UTF32:
                     {
-                        if (this.textBox_Data.Text.Length > this.m_DataLength)
+                        System.Text.Encoding encoding = (this.m_DataType == HelperClasses.DataTypeEnum.data_string_UTF8) ? System.Text.Encoding.UTF8
+                            : (this.m_DataType == HelperClasses.DataTypeEnum.data_string_UTF16) ? System.Text.Encoding.Unicode
+                            : (this.m_DataType == HelperClasses.DataTypeEnum.data_string_UTF32) ? System.Text.Encoding.UTF32 : null;
+                        if (((encoding != null) ? encoding.GetByteCount(this.textBox_Data.Text) : this.textBox_Data.Text.Length) > this.m_DataLength)
                         {
                             this.SetError(true);
                             return;

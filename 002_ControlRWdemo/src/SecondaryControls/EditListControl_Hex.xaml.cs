@@ -87,6 +87,8 @@ namespace Control_RWdemo.SecondaryControls
                 }
                 else
                 {
+                    From = -1;
+                    To = -1;
                     ModifyTextBoxText(textBox_To, "", TextBox_To_TextChanged);
                     Background = Brushes.Tomato;
                 }
@@ -118,6 +120,8 @@ namespace Control_RWdemo.SecondaryControls
                 }
                 else
                 {
+                    Length = -1;
+                    To = -1;
                     ModifyTextBoxText(textBox_To, "", TextBox_To_TextChanged);
                     Background = Brushes.Tomato;
                 }
@@ -149,6 +153,8 @@ namespace Control_RWdemo.SecondaryControls
                 }
                 else
                 {
+                    To = -1;
+                    Length = -1;
                     ModifyTextBoxText(textBox_Length, "", TextBox_Length_TextChanged);
                     Background = Brushes.Tomato;
                 }

@@ -324,12 +324,12 @@ namespace Control_SENSORdemo.HelperClasses
             workingList.AddRange(_t200rawBytes);
             workingList.RemoveRange(0, 4);
 
-            if(workingList.Count < numMess * numVal * 4)
+            if(workingList.Count < numMess * numVal * 8)
                 throw new ArgumentOutOfRangeException("Not enough bytes!");
 
             List<SensorMeasurement> m =  new List<SensorMeasurement>();
             
-            while (workingList.Count > 0)
+            while (workingList.Count > 0 && m.Count < numMess)
             {
                 SensorMeasurement n = new SensorMeasurement();
                 for (int j = 0; j < numVal; j++)

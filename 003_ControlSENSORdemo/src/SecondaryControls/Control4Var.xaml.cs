@@ -505,15 +505,6 @@ namespace Control_SENSORdemo.SecondaryControls
                 }
             }
 
-            // The time span comes from series 0 only, from its first point to its last. Series 0
-            // must already hold a point: if its first value was NaN and it is still empty, this
-            // indexing throws, and the caller's catch ends the batch.
-            double x1 = dateAxis.ConvertToDouble(this.valuesPlotList[0][0].Timestamp);
-            double x2 = dateAxis.ConvertToDouble(this.valuesPlotList[0][this.valuesPlotList[0].Count - 1].Timestamp);
-
-            // Fixed plot issue (can not change restrictions other than 0 for first time)
-            x1 -= 0.0005;
-            x2 += 0.0005;
             // Both extremes are widened outward by 5 percent of their own magnitude, and the
             // widened values are kept, so each later batch widens again from them. Min 20 and max
             // 25 become 19 and 26.25. A negative max of -40 moves up to -38, and a min of -50
@@ -526,6 +517,16 @@ namespace Control_SENSORdemo.SecondaryControls
             // exactly one.
             if (m_PlotSyncVerticalAxis)
             {
+                // The time span comes from series 0 only, from its first point to its last. Series 0
+                // must already hold a point: if its first value was NaN and it is still empty, this
+                // indexing throws, and the caller's catch ends the batch.
+                double x1 = dateAxis.ConvertToDouble(this.valuesPlotList[0][0].Timestamp);
+                double x2 = dateAxis.ConvertToDouble(this.valuesPlotList[0][this.valuesPlotList[0].Count - 1].Timestamp);
+
+                // Fixed plot issue (can not change restrictions other than 0 for first time)
+                x1 -= 0.0005;
+                x2 += 0.0005;
+
                 ViewportAxesRangeRestriction viewportAxesRangeRestriction = new ViewportAxesRangeRestriction();
                 viewportAxesRangeRestriction.MaxX = x2;
                 viewportAxesRangeRestriction.MaxY = this.valuesMaxY;

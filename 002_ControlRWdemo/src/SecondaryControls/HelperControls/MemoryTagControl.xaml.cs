@@ -1,7 +1,7 @@
 /*
  * Draws tag memory as rows of eight cells and colours the cells that fields occupy. The cells sit
  * in one flat list whose index is the byte offset, so row r, column c is offset 8r + c. Each
- * SetMemory call resets the colours, grows the grid if needed and marks the used bytes. A green
+ * SetMemory call grows the grid if needed, resets the colours and marks the used bytes. A green
  * cell marked once turns yellow, and marking it again turns it red, which shows overlaps.
  */
 using System.Collections.Generic;
