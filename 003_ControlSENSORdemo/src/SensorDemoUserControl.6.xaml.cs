@@ -171,7 +171,7 @@ namespace Control_SENSORdemo
                         if ((temp & 0x8000) != 0)
                         {
                             temp--;
-                            temp = (UInt16)((~temp) & 0x0FFF);
+                            temp = (UInt16)((~temp) & 0x7FFF);
                             temp >>= 4;
                             measuredValue = GetTemperatureNewUnit(-(temp * 0.125));
                             measuredValue = RoundValue(measuredValue, startRead);

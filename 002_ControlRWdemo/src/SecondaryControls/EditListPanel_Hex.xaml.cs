@@ -92,6 +92,9 @@ namespace Control_RWdemo.SecondaryControls
 
             foreach (EditListControl_Hex cTool2 in invalidControls)
                 stackPanel.Children.Remove(cTool2);
+
+            RemoveInsertButtons(null);
+            AddInsertButtons();
         }
 
         public void AddNew(int _index = -1)

@@ -146,8 +146,8 @@ namespace Control_RWdemo.SecondaryControls
         /// <summary>
         /// Drops editors whose data type lies in the range data_string_ASCII to data_string_UTF32 and whose
         /// DataLength is 0; other types are kept whatever their length. Matches are gathered first
-        /// and removed afterwards, so Children is not changed during the loop. Insert buttons and
-        /// the memory grid are left as they are.
+        /// and removed afterwards, so Children is not changed during the loop. The insert buttons
+        /// are then rebuilt; the memory grid is left as it is.
         /// </summary>
         public void RemoveInvalidControls()
         {
@@ -173,6 +173,9 @@ namespace Control_RWdemo.SecondaryControls
             {
                 stackPanel.Children.Remove(_pr);
             }
+
+            RemoveInsertButtons();
+            AddInsertButtons();
         }
 
         /// <summary>

@@ -2410,6 +2410,10 @@ namespace Control_SENSORdemo.SecondaryControls
                 {
                     this.rect_Rssi_1.Visibility = Visibility.Visible;
                 }
+                else
+                {
+                    this.rect_Rssi_1.Visibility = Visibility.Collapsed;
+                }
             }));
         }
         /// <summary>
