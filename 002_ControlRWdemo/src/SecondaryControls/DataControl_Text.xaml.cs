@@ -262,12 +262,7 @@ namespace Control_RWdemo.SecondaryControls
           catch { }
         });
         // update content bytes with the string from the text box (trailing \0 and 0x03 are trimmed)
-        this.Dispatcher.Invoke(() =>
-        {
-          if (CharReplace != null)
-            m_ContentBytes = CharReplace.GetBytesToWriteASCII(textBox_Data.Text);
-          else m_ContentBytes = microsensys.DevTools.Converter.ASCII.ToByteArray(textBox_Data.Text);
-        });
+        UpdateContentBytes();
       }
     }
 
