@@ -7,7 +7,7 @@ using microsensys.DevTools.Serializer;
 using Xunit;
 using static microsensys.DevTools.DataStructures.NFC.TLV_Blocks.NdefMessageTlv;
 
-public class Part001Tests
+public class NdefDemoTests
 {
     static NdefMessageTlv TwoRecordMessage()
     {
