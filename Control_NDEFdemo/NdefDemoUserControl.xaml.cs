@@ -902,7 +902,7 @@ namespace Control_NDEFdemo
 		{
 			try
 			{
-				Tracer.WriteCMD_Result((byte)e.Result, e.OperationName);
+				Tracer.WriteCMD_Result(e.Result, e.OperationName);
 				if (e.Result == 0)
 				{
 					switch (e.OperationName)
@@ -919,7 +919,7 @@ namespace Control_NDEFdemo
 							m_ReaderInfo.ModeByte = e.Data[0];
 							break;
 						case "get Antenna Info":
-							m_ReaderInfo.NumberOfSupportedAntenna = (byte)e.Data[0];
+							m_ReaderInfo.NumberOfSupportedAntenna = e.Data[0];
 							break;
 						case "Stop Script":
 							m_ReaderInfo.ModeByte = 0; //clear SPC bit 

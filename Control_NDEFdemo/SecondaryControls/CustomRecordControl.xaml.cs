@@ -23,7 +23,7 @@ namespace Control_NDEFdemo.SecondaryControls
         {
             // The TNF combo lists the values 0x00 to 0x07 in order, so the item index is the TNF
             // value itself; for example, TNF 4 selects "0x04 - External type".
-            comboBox_Tnf.SelectedIndex = (int)_rec.Tnf;
+            comboBox_Tnf.SelectedIndex = _rec.Tnf;
             // Fields whose length is zero or whose bytes are null stay empty.
             if (_rec.IdLength > 0 && _rec.IdBytes != null)
             {
