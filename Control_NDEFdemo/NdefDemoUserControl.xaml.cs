@@ -240,7 +240,7 @@ namespace Control_NDEFdemo
 					//define Connection Settings used by InterfaceControl
 					settings = new ReaderConnectionSettings()
 					{
-						InterfaceType = 1356,
+						InterfaceType = (short)microsensys.DevTools.Communication.InterfaceControl.InterfaceType.HF,
 						PortType = 4,
 						ProtocolType = 3
 					};
@@ -258,7 +258,7 @@ namespace Control_NDEFdemo
 
 			//define InterfaceControl
 			m_IntControl = new InterfaceControl(settings);
-			if (m_IntControl.ConnectionSettings.InterfaceType != 1356)
+			if (m_IntControl.ConnectionSettings.InterfaceType != (short)microsensys.DevTools.Communication.InterfaceControl.InterfaceType.HF)
 			{
 				Tracer.WriteLine("HF not selected! -> NOT SUPPORTED --> EXIT");
 				MessageBox.Show(WindowOwner, "The iID®CONNECTIONtool settings does not support NDEF read/write.\nPlease check Reader or iID®CONNECTIONtool parameters", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -903,7 +903,7 @@ namespace Control_NDEFdemo
 			try
 			{
 				Tracer.WriteCMD_Result(e.Result, e.OperationName);
-				if (e.Result == 0)
+				if (e.Result == (byte)eCommandResult.Success)
 				{
 					switch (e.OperationName)
 					{
@@ -940,7 +940,7 @@ namespace Control_NDEFdemo
 							break;
 					}
 				}
-				else if (e.Result == 0xFF)
+				else if (e.Result == (byte)eCommandResult.Break)
 				{
 					//Alerting Repeat counter is count down = 0
 					Dispatcher.Invoke(() =>
