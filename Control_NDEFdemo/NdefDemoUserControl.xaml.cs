@@ -1643,7 +1643,7 @@ namespace Control_NDEFdemo
 						_logInfo.SetNdefMessageInfo(_ndefMessage);
 						//define filename to save automatic logging
 						string filenameSub;
-						string timestamp;
+						string filename;
 						string filenameMain = SpecialFolders.getMicrosensysDocumentsFolder(AppName);
 						switch (_logInfo.OperationType)
 						{
@@ -1654,12 +1654,12 @@ namespace Control_NDEFdemo
 								if (!string.IsNullOrEmpty(_logInfo.DatasetsFileName))
 								{
 									filenameSub = _logInfo.DatasetsFileName + "\\" + _logInfo.Timestamp.ToString("yyyy_MM_dd") + "\\";
-									timestamp = string.Format("{0} - {1} - {2}.xml", _logInfo.DatasetNumber, _logInfo.TransponderID.Replace(" ", ""), _logInfo.Timestamp.ToString("yyyy_MM_dd__HH_mm_ss"));
+									filename = string.Format("{0} - {1} - {2}.xml", _logInfo.DatasetNumber, _logInfo.TransponderID.Replace(" ", ""), _logInfo.Timestamp.ToString("yyyy_MM_dd__HH_mm_ss"));
 								}
 								else
 								{
 									filenameSub = _logInfo.Timestamp.ToString("yyyy_MM_dd") + "\\";
-									timestamp = string.Format("{0} - {1}.xml", _logInfo.TransponderID.Replace(" ", ""), _logInfo.Timestamp.ToString("yyyy_MM_dd__HH_mm_ss"));
+									filename = string.Format("{0} - {1}.xml", _logInfo.TransponderID.Replace(" ", ""), _logInfo.Timestamp.ToString("yyyy_MM_dd__HH_mm_ss"));
 								}
 								break;
 						}
@@ -1670,18 +1670,18 @@ namespace Control_NDEFdemo
 							Folder.Create(filenameMain);
 						}
 
-						if (!XML.SaveToXML<XmlLoggingInfo>(filenameMain + timestamp, _logInfo))
+						if (!XML.SaveToXML<XmlLoggingInfo>(filenameMain + filename, _logInfo))
 						{
 							Tracer.WriteLine("XML logging file could not be saved");
 						}
 
 						//save csv logging file in the same folder
 
-						timestamp = timestamp.Replace(".xml", ".csv");
+						filename = filename.Replace(".xml", ".csv");
 
 						string sep = System.Globalization.CultureInfo.CurrentCulture.TextInfo.ListSeparator;
 
-						using (StreamWriter sw = new StreamWriter(System.IO.File.Open(filenameMain + timestamp, FileMode.Create), Encoding.UTF8))
+						using (StreamWriter sw = new StreamWriter(System.IO.File.Open(filenameMain + filename, FileMode.Create), Encoding.UTF8))
 						{
 							sw.AutoFlush = true;
 
