@@ -26,10 +26,10 @@ namespace Control_NDEFdemo.SecondaryControls
         {
             // Requires a non-empty payload; bit 7 of this status byte selects UTF-16 and its low
             // six bits hold the language code length.
-            byte recordHeader = _rec.PayloadBytes[0];
+            byte statusByte = _rec.PayloadBytes[0];
             // Example: status 0x02 gives langLength 2 and UTF-8, so the payload 02 'e' 'n' 'H' 'i'
             // yields language "en" and text "Hi"; status 0x82 would decode the rest as UTF-16.
-            int langLength = recordHeader & 0x3F;
+            int langLength = statusByte & 0x3F;
             List<byte> payload = new List<byte>();
             payload.AddRange(_rec.PayloadBytes);
             // With the status byte removed, index 0 is the first language byte.
@@ -58,7 +58,7 @@ namespace Control_NDEFdemo.SecondaryControls
                 this.comboBox_Languages.Items.Add(new ComboBoxItem() { Content = langString });
                 this.comboBox_Languages.SelectedIndex = this.comboBox_Languages.Items.Count - 1;
             }
-            if ((recordHeader & 0x80) == 0)
+            if ((statusByte & 0x80) == 0)
             {
                 //UTF-8
                 this.comboBox_Encoding.SelectedIndex = 0;
