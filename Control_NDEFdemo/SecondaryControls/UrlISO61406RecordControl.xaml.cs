@@ -21,17 +21,17 @@ namespace Control_NDEFdemo.SecondaryControls
         public UrlISO61406RecordControl(NDEF_Record _rec) : this()
         {
             // - extract payload string from record
-            int iTypeLength = (_rec.PayloadBytes[0] & 0x3F); //length of the ISO/IEC language code   
+            int iLangLength = (_rec.PayloadBytes[0] & 0x3F); //length of the ISO/IEC language code   
             System.Collections.Generic.List<byte> payload = new System.Collections.Generic.List<byte>();
             payload.AddRange(_rec.PayloadBytes);
             payload.RemoveAt(0); //remove byte holding the langURI length indicator
 
             // check language and remove that part of the array
-            if (ASCII.FromByteArray(payload.GetRange(0, iTypeLength).ToArray()).CompareTo("61406") != 0)
+            if (ASCII.FromByteArray(payload.GetRange(0, iLangLength).ToArray()).CompareTo("61406") != 0)
             {
                 throw (new ArgumentException("wrong language. Expected \"61406\""));
             }
-            payload.RemoveRange(0, iTypeLength);
+            payload.RemoveRange(0, iLangLength);
 
             // put string in text box
             textBox_DataUri.Text = System.Text.Encoding.UTF8.GetString(payload.ToArray(), 0, payload.Count);
