@@ -51,8 +51,7 @@ namespace Control_NDEFdemo.SecondaryControls
         /// </summary>
         private void ButtonClose_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            Panel p = (Panel)this.Parent;
-            p.Children.Remove(this);
+            ((Panel)this.Parent).Children.Remove(this);
         }
         public void RemoveButton_AddClickHandler(System.Windows.RoutedEventHandler _handler)
         {
