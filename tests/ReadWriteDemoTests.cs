@@ -1,4 +1,4 @@
-// Part 002 (Read/Write demo): the jobs its non-WPF classes carry, and the rules they rest on.
+// Read/Write demo: the jobs its non-WPF classes carry, and the rules they rest on.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,7 +9,7 @@ using SharedClasses;
 using Xunit;
 using XML = microsensys.DevTools.Serializer.XML;
 
-public class Part002Tests
+public class ReadWriteDemoTests
 {
     static ControlInfo Field(string title, DataTypeEnum type, int from, string text, params byte[] bytes) =>
         new ControlInfo { OperationTitle = title, DataType = type, RWFrom = from, RWLength = bytes.Length, Contents = text, ContentBytes = bytes };
@@ -21,7 +21,7 @@ public class Part002Tests
         log.SetFieldInfo(new[] { Field("Serial", DataTypeEnum.num_uint, 0, "258", 0, 0, 1, 2), Field("Name", DataTypeEnum.data_string_UTF8, 4, "Ab\0\x03", 0x41, 0x62, 0, 3) },
             new[] { true });
 
-        string path = Path.Combine(Path.GetTempPath(), "Part002Tests_" + Guid.NewGuid().ToString("N") + ".xml");
+        string path = Path.Combine(Path.GetTempPath(), "ReadWriteDemoTests_" + Guid.NewGuid().ToString("N") + ".xml");
         Assert.True(XML.SaveToXML(path, log));
         Assert.True(XML.LoadFromXML(path, out XmlLoggingInfo back));
         File.Delete(path);
@@ -48,7 +48,7 @@ public class Part002Tests
     [Fact]
     public void RwListIsSavedAndLoadedWithTheSettings()
     {
-        string app = "Part002Tests_" + Guid.NewGuid().ToString("N");
+        string app = "ReadWriteDemoTests_" + Guid.NewGuid().ToString("N");
         var saved = new RWDemoSettings { SavedMode = RwDemoDataMode.RAW, LastSelectedDataset = 2 };
         saved.ListOfControlInfo.Add(Field("Block", DataTypeEnum.NONE, 8, "0A0B", 0x0A, 0x0B));
         saved.Datasets.Add(new InitToolDataset { DatasetNumber = 1, ContentList = { "A", "B" } });
