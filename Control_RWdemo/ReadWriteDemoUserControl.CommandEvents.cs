@@ -49,7 +49,7 @@ namespace Control_RWdemo
 
                     if (m_PicoTagParams.LastResult == 0x00)
                     {
-                        if (m_IntControl.ConnectionSettings.ProtocolType == 3
+                        if (m_IntControl.ConnectionSettings.ProtocolType == Protocol_Types.ProtocolType_3000
                             && (bytes[3] & flagSelected) == 0x00)
                         {
                             byte cmd = bytes[(int)IndexsCommand.COMMAND_Code];
@@ -62,7 +62,7 @@ namespace Control_RWdemo
                             Tracer.WriteLine("PreCommandExecute Read: Pico/iIDG SELECT bit SET");
                         }
                     }
-                    else if ((m_IntControl.ConnectionSettings.ProtocolType == 3)
+                    else if ((m_IntControl.ConnectionSettings.ProtocolType == Protocol_Types.ProtocolType_3000)
                         && ((bytes[3] & flagSelected) != 0x00))
                     {
                         byte cmd = bytes[(int)IndexsCommand.COMMAND_Code];
@@ -76,7 +76,7 @@ namespace Control_RWdemo
                         Tracer.WriteLine("PreCommandExecute Read: Pico/iIDG SELECT bit CLEARED");
                     }
 
-                    if (m_PicoTagParams.Is32k && m_IntControl.ConnectionSettings.ProtocolType == 3)
+                    if (m_PicoTagParams.Is32k && m_IntControl.ConnectionSettings.ProtocolType == Protocol_Types.ProtocolType_3000)
                     {
                         byte cmd = bytes[(int)IndexsCommand.COMMAND_Code];
                         byte[] param = { bytes[3], bytes[4] };
@@ -125,7 +125,7 @@ namespace Control_RWdemo
                         m_localTempBytes.RemoveAt(m_localTempBytes.Count - 1);
                     }
 
-                    if (m_IntControl.ConnectionSettings.ProtocolType == 3)
+                    if (m_IntControl.ConnectionSettings.ProtocolType == Protocol_Types.ProtocolType_3000)
                     {
                         if (m_IntControl.IsBTDevice)
                         {
@@ -201,7 +201,7 @@ namespace Control_RWdemo
                         m_localTempBytes.Clear();
                         Tracer.WriteLine("PreCommandExecute Write: First Block bytes loaded");
                     }
-                    if (m_IntControl.ConnectionSettings.ProtocolType == 4)
+                    if (m_IntControl.ConnectionSettings.ProtocolType == Protocol_Types.ProtocolType_iIDBUS)
                     {
                         #region 4.0
                         if (bytes[4] == 0x30)
@@ -243,7 +243,7 @@ namespace Control_RWdemo
                     while (m_localBytesToComplete.Count > m_Offset.NumBytesToComplete)
                         m_localBytesToComplete.RemoveAt(0);
 
-                    if (m_IntControl.ConnectionSettings.ProtocolType == 3)
+                    if (m_IntControl.ConnectionSettings.ProtocolType == Protocol_Types.ProtocolType_3000)
                     {
                         if (m_IntControl.IsBTDevice)
                         {
@@ -321,7 +321,7 @@ namespace Control_RWdemo
                         m_localTempBytes.Clear();
                         Tracer.WriteLine("PreCommandExecute Write: Last Block bytes loaded");
                     }
-                    if (m_IntControl.ConnectionSettings.ProtocolType == 4)
+                    if (m_IntControl.ConnectionSettings.ProtocolType == Protocol_Types.ProtocolType_iIDBUS)
                     {
                         #region 4.0
                         if (bytes[4] == 0x30)
@@ -366,7 +366,7 @@ namespace Control_RWdemo
 
                     if (m_PicoTagParams.LastResult == 0x00)
                     {
-                        if (m_IntControl.ConnectionSettings.ProtocolType == 3
+                        if (m_IntControl.ConnectionSettings.ProtocolType == Protocol_Types.ProtocolType_3000
                             && (bytes[(int)IndexsCommand.PARAM_Offset] & flagSelected) == 0x00)
                         {
                             byte cmd = bytes[(int)IndexsCommand.COMMAND_Code];
@@ -383,7 +383,7 @@ namespace Control_RWdemo
                             Tracer.WriteLine("PreCommandExecute Write: Pico/iIDG SELECT bit SET");
                         }
                     }
-                    else if ((m_IntControl.ConnectionSettings.ProtocolType == 3)
+                    else if ((m_IntControl.ConnectionSettings.ProtocolType == Protocol_Types.ProtocolType_3000)
                         && (bytes[(int)IndexsCommand.PARAM_Offset] & flagSelected) != 0x00)
                     {
                         byte cmd = bytes[(int)IndexsCommand.COMMAND_Code];
@@ -400,7 +400,7 @@ namespace Control_RWdemo
                         Tracer.WriteLine("PreCommandExecute Write: Pico/iIDG SELECT bit CLEARED");
                     }
 
-                    if (m_PicoTagParams.Is32k && m_IntControl.ConnectionSettings.ProtocolType == 3)
+                    if (m_PicoTagParams.Is32k && m_IntControl.ConnectionSettings.ProtocolType == Protocol_Types.ProtocolType_3000)
                     {
                         byte cmd = bytes[(int)IndexsCommand.COMMAND_Code];
                         List<byte> param = new List<byte>();

@@ -166,7 +166,7 @@ namespace Control_RWdemo
 
             switch (m_IntControl.ConnectionSettings.ProtocolType)
             {
-                case 3:
+                case Protocol_Types.ProtocolType_3000:
 
                     //Option flag should be always set, in case the user first unlocks and then locks. Since unlock is not available for the moment, the set option can be removed...
                     cmdListToBeSent.Add(new Command("setting ISO15693 Option Flag", m_IntControl.get3000Command(LockCommandBytes.ISO15693_SetOptionFlag_CMD, new byte[] { flag })));
@@ -177,7 +177,7 @@ namespace Control_RWdemo
                     }
                     break;
 
-                case 4:
+                case Protocol_Types.ProtocolType_iIDBUS:
 
                     //Option flag should be always set, in case the user first unlocks and then locks. Since unlock is not available for the moment, the set option can be removed...
                     cmdListToBeSent.Add(new Command("setting ISO15693 Option Flag", m_IntControl.getv4Command((byte)0x50, LockCommandBytes.v4_ISO15693_SetOptionFlag_CMDs, new byte[] { microsensys.DevTools.Communication.Protocols.iIDv4.StdParams.SET_byte, flag })));

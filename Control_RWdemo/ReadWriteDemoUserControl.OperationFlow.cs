@@ -207,7 +207,7 @@ namespace Control_RWdemo
             {
                 switch (m_IntControl.ConnectionSettings.ProtocolType)
                 {
-                    case 0x03:
+                    case Protocol_Types.ProtocolType_3000:
                         _commandList.Add(new Command("reading Reader-ID", m_IntControl.get3000Command(0xF6, null)));
                         if ((m_IntControl.ConnectionSettings.TagSystem & MaskValues.Mask_ISO15693) != 0 || (m_IntControl.ConnectionSettings.TagSystem & MaskValues.Mask_ISO15696Antiollision) != 0)
                             _commandList.Add(new Command("search for ISO15693 transponder", m_IntControl.get3000Command(ScanCommandBytes.getISO15693_CMD, null), null, new CommandInfo.ErrorHandling(false, true)));
@@ -239,7 +239,7 @@ namespace Control_RWdemo
                         }
 
                         break;
-                    case 0x04:
+                    case Protocol_Types.ProtocolType_iIDBUS:
                         _commandList.Add(new Command("reading Reader-ID", m_IntControl.getv4Command(0x10, Reader_CMDs.GetReaderInformation, StdParams.GET)));
 
                         if ((m_IntControl.ConnectionSettings.TagSystem & MaskValues.Mask_ISO15693) != 0)
