@@ -141,7 +141,7 @@ namespace Control_RWdemo
             m_localTempBytes.Clear();
 
             List<Command> _commandList = new List<Command>();
-            if (m_IntControl.ConnectionSettings.InterfaceType == 868)
+            if (m_IntControl.ConnectionSettings.InterfaceType == (short)(interfaceTypes.type_uhf))
             {
                 if (m_ReaderInfo.HasMultipleAntenna)
                 {

@@ -228,7 +228,7 @@ namespace Control_RWdemo
                 }
                 if (m_IntControl.ConnectionSettings.ProtocolType == (short)(protocolType.pt_raw))
                 {
-                    newMaskWindow.SetSupportedMask(0x01);
+                    newMaskWindow.SetSupportedMask(m_currentlySupportedMask_v4);
                 }
 
                 Tracer.WriteLine("Supported Mask set");
