@@ -552,7 +552,7 @@ namespace Control_RWdemo
             {
                 #region PICOTAG
                 case "reading PicoTAG config block (3)":
-                    m_PicoTagParams.Is32k = (e.Data[5] & (byte)(0x20)) != 0;
+                    m_PicoTagParams.Is32k = (e.Data[5] & 0x20) != 0;
                     break;
                 case "reading iID-G block 16":
                 case "reading PicoTAG block 8":
@@ -590,7 +590,7 @@ namespace Control_RWdemo
             {
                 #region PICOTAG
                 case "reading PicoTAG config block (3)":
-                    m_PicoTagParams.Is32k = (e.Data[5] & (byte)(0x20)) != 0;
+                    m_PicoTagParams.Is32k = (e.Data[5] & 0x20) != 0;
                     break;
                 #endregion PICOTAG
 
@@ -636,7 +636,7 @@ namespace Control_RWdemo
             switch (e.OperationName)
             {
                 case "writing PicoTAG config block (3)":
-                    m_PicoTagParams.Is32k = (e.Data[5] & (byte)(0x20)) != 0;
+                    m_PicoTagParams.Is32k = (e.Data[5] & 0x20) != 0;
                     break;
 
                 case "locking PicoTAG block":
@@ -667,7 +667,7 @@ namespace Control_RWdemo
             {
                 #region PICOTAG
                 case "reading PicoTAG config block (3)":
-                    m_PicoTagParams.Is32k = (e.Data[5] & (byte)(0x20)) != 0;
+                    m_PicoTagParams.Is32k = (e.Data[5] & 0x20) != 0;
                     break;
                 case "reading iID-G block 16":
                 case "reading PicoTAG block 8":

@@ -180,11 +180,11 @@ namespace Control_RWdemo
                 case Protocol_Types.ProtocolType_iIDBUS:
 
                     //Option flag should be always set, in case the user first unlocks and then locks. Since unlock is not available for the moment, the set option can be removed...
-                    cmdListToBeSent.Add(new Command("setting ISO15693 Option Flag", m_IntControl.getv4Command((byte)0x50, LockCommandBytes.v4_ISO15693_SetOptionFlag_CMDs, new byte[] { microsensys.DevTools.Communication.Protocols.iIDv4.StdParams.SET_byte, flag })));
+                    cmdListToBeSent.Add(new Command("setting ISO15693 Option Flag", m_IntControl.getv4Command(0x50, LockCommandBytes.v4_ISO15693_SetOptionFlag_CMDs, new byte[] { microsensys.DevTools.Communication.Protocols.iIDv4.StdParams.SET_byte, flag })));
 
                     foreach (byte b in listLockBlocks)
                     {
-                        cmdListToBeSent.Add(new Command("locking ISO15693 block", m_IntControl.getv4Command((byte)0x50, LockCommandBytes.v4_ISO15693_LockBlock_CMDs, new byte[] { microsensys.DevTools.Communication.Protocols.iIDv4.StdParams.SET_byte, b })));
+                        cmdListToBeSent.Add(new Command("locking ISO15693 block", m_IntControl.getv4Command(0x50, LockCommandBytes.v4_ISO15693_LockBlock_CMDs, new byte[] { microsensys.DevTools.Communication.Protocols.iIDv4.StdParams.SET_byte, b })));
                     }
                     break;
             }
@@ -204,8 +204,8 @@ namespace Control_RWdemo
             //do stop script!
             List<Command> cmds = new List<Command>();
 
-            cmds.Add(new Command("Stop Script", m_IntControl.getv4Command((byte)0x10, microsensys.DevTools.Communication.Protocols.iIDv4.Reader_CMDs.StopScript, microsensys.DevTools.Communication.Protocols.iIDv4.StdParams.SET), null, new ErrorHandling(true, true)));
-            cmds.Add(new Command("get Antenna Info", m_IntControl.getv4Command((byte)0x10, microsensys.DevTools.Communication.Protocols.iIDv4.Reader_CMDs.SelectAntenna, microsensys.DevTools.Communication.Protocols.iIDv4.StdParams.GET), null, new ErrorHandling(true, true)));
+            cmds.Add(new Command("Stop Script", m_IntControl.getv4Command(0x10, microsensys.DevTools.Communication.Protocols.iIDv4.Reader_CMDs.StopScript, microsensys.DevTools.Communication.Protocols.iIDv4.StdParams.SET), null, new ErrorHandling(true, true)));
+            cmds.Add(new Command("get Antenna Info", m_IntControl.getv4Command(0x10, microsensys.DevTools.Communication.Protocols.iIDv4.Reader_CMDs.SelectAntenna, microsensys.DevTools.Communication.Protocols.iIDv4.StdParams.GET), null, new ErrorHandling(true, true)));
             cmds.Add(new Command("reader Detected"));
 
             m_IntControl.StartSendingCommands(cmds);

@@ -50,14 +50,14 @@ namespace Control_RWdemo
 
                         TabWriteCmd.Add(new Command("reading PicoTAG config block (3)", m_IntControl.get3000Command(IIDG_ReadBlock8_CMD, new byte[] { 3 })));
 
-                        Byte blockType = (Byte)0b01000000;
+                        Byte blockType = 0b01000000;
                         localByte = 8;
                         startBlockOffset = 3;
 
 
-                        var currentblock = (int)_from / 8;
-                        m_Offset.BlockByteOffset = (int)_from % 8;
-                        var endBlock = (int)((_from + _length - 1) / 8);
+                        var currentblock = _from / 8;
+                        m_Offset.BlockByteOffset = _from % 8;
+                        var endBlock = (_from + _length - 1) / 8;
 
                         currentblock += startBlockOffset;
                         endBlock += startBlockOffset;
@@ -129,11 +129,11 @@ namespace Control_RWdemo
                         break;
 
                     case "search for iID-L transponder":
-                        localByte = (byte)64;
+                        localByte = 64;
                         startBlockOffset = 4;
-                        var thisBlock = (int)_from / localByte;
-                        m_Offset.BlockByteOffset = (int)_from % localByte;
-                        var toBlock = (int)((_from + _length - 1) / localByte);
+                        var thisBlock = _from / localByte;
+                        m_Offset.BlockByteOffset = _from % localByte;
+                        var toBlock = (_from + _length - 1) / localByte;
                         thisBlock += startBlockOffset;
                         toBlock += startBlockOffset;
                         if (m_Offset.BlockByteOffset != 0)
@@ -209,21 +209,21 @@ namespace Control_RWdemo
                         switch (iso15693Flag)
                         {
                             case 0x81:
-                                localByte = (byte)8;
+                                localByte = 8;
                                 startBlockOffset = TagType.is_iIDF(_uid) == true ? (byte)0 : (byte)13;
                                 break;
                             case 0xA0:
-                                localByte = (byte)8;
-                                startBlockOffset = (byte)3;
+                                localByte = 8;
+                                startBlockOffset = 3;
                                 break;
                             default:
                                 localByte = 4;
                                 startBlockOffset = 0;
                                 break;
                         }
-                        var _thisBlock = (int)_from / localByte;
-                        m_Offset.BlockByteOffset = (int)_from % localByte;
-                        var _toBlock = (int)((_from + _length - 1) / localByte);
+                        var _thisBlock = _from / localByte;
+                        m_Offset.BlockByteOffset = _from % localByte;
+                        var _toBlock = (_from + _length - 1) / localByte;
                         _thisBlock += startBlockOffset;
                         _toBlock += startBlockOffset;
 
@@ -350,11 +350,11 @@ namespace Control_RWdemo
                         break;
 
                     case "search for iID-G transponder":
-                        localByte = (byte)16;
+                        localByte = 16;
                         startBlockOffset = 0;
-                        var iIDGcurrentBlock = (int)_from / localByte;
-                        m_Offset.BlockByteOffset = (int)_from % localByte;
-                        var iIDGendBlock = (int)((_from + _length - 1) / localByte);
+                        var iIDGcurrentBlock = _from / localByte;
+                        m_Offset.BlockByteOffset = _from % localByte;
+                        var iIDGendBlock = (_from + _length - 1) / localByte;
 
                         switch (m_IntControl.ConnectionSettings.ProtocolType)
                         {
@@ -419,9 +419,9 @@ namespace Control_RWdemo
                     case "search for ISO14443-A transponder":
                         localByte = 4;
                         startBlockOffset = 4;
-                        var ISO14443AcurrentBlock = (int)_from / localByte;
-                        m_Offset.BlockByteOffset = (int)_from % localByte;
-                        var ISO14443AendBlock = (int)((_from + _length - 1) / localByte);
+                        var ISO14443AcurrentBlock = _from / localByte;
+                        m_Offset.BlockByteOffset = _from % localByte;
+                        var ISO14443AendBlock = (_from + _length - 1) / localByte;
                         ISO14443AcurrentBlock += startBlockOffset;
                         ISO14443AendBlock += startBlockOffset;
                         switch (m_IntControl.ConnectionSettings.ProtocolType)
@@ -486,9 +486,9 @@ namespace Control_RWdemo
                     case "search for ISO14443-B transponder":
                         localByte = 32;
                         startBlockOffset = 0;
-                        var ISO14443BcurrentBlock = (int)_from / localByte;
-                        m_Offset.BlockByteOffset = (int)_from % localByte;
-                        var ISO14443BendBlock = (int)((_from + _length - 1) / localByte);
+                        var ISO14443BcurrentBlock = _from / localByte;
+                        m_Offset.BlockByteOffset = _from % localByte;
+                        var ISO14443BendBlock = (_from + _length - 1) / localByte;
                         ISO14443BcurrentBlock += startBlockOffset;
                         ISO14443BendBlock += startBlockOffset;
                         switch (m_IntControl.ConnectionSettings.ProtocolType)
@@ -600,9 +600,9 @@ namespace Control_RWdemo
                         }
                         localByte = 2;
                         startBlockOffset = 0;
-                        var EPCcurrentBlock = (int)_from / localByte;
-                        m_Offset.BlockByteOffset = (int)_from % localByte;
-                        var EPCendBlock = (int)((_from + _length - 1) / localByte);
+                        var EPCcurrentBlock = _from / localByte;
+                        m_Offset.BlockByteOffset = _from % localByte;
+                        var EPCendBlock = (_from + _length - 1) / localByte;
                         var abTagId = new List<Byte>();
 
                         if (_uid.Length > 31)

@@ -73,7 +73,7 @@ namespace Control_RWdemo.SecondaryControls
         bytes.AddRange(m_ContentBytes);
         while (bytes.Count < this.RWLength)
         {
-          bytes.Add((byte)3);
+          bytes.Add(3);
         }
         return bytes.ToArray();
       }
