@@ -36,7 +36,7 @@ namespace Control_RWdemo
             var localDataToWrite = new List<Byte>();
             localDataToWrite.AddRange(_data);
 
-            Byte localByte = 0x00;
+            Byte blockLength = 0x00;
             Byte startBlockOffset = 0;
 
             List<Command> TabWriteCmd = new List<Command>();
@@ -51,7 +51,7 @@ namespace Control_RWdemo
                         TabWriteCmd.Add(new Command("reading PicoTAG config block (3)", m_IntControl.get3000Command(IIDG_ReadBlock8_CMD, new byte[] { 3 })));
 
                         Byte blockType = 0b01000000;
-                        localByte = 8;
+                        blockLength = 8;
                         startBlockOffset = 3;
 
 
@@ -87,7 +87,7 @@ namespace Control_RWdemo
 
                         for (int block = currentblock; block <= endBlock; block++)
                         {
-                            while (BlockPayload.Count < localByte)
+                            while (BlockPayload.Count < blockLength)
                             {
                                 if (localDataToWrite.Count > 0)
                                 {
@@ -129,11 +129,11 @@ namespace Control_RWdemo
                         break;
 
                     case "search for iID-L transponder":
-                        localByte = 64;
+                        blockLength = 64;
                         startBlockOffset = 4;
-                        var thisBlock = _from / localByte;
-                        m_Offset.BlockByteOffset = _from % localByte;
-                        var toBlock = (_from + _length - 1) / localByte;
+                        var thisBlock = _from / blockLength;
+                        m_Offset.BlockByteOffset = _from % blockLength;
+                        var toBlock = (_from + _length - 1) / blockLength;
                         thisBlock += startBlockOffset;
                         toBlock += startBlockOffset;
                         if (m_Offset.BlockByteOffset != 0)
@@ -147,7 +147,7 @@ namespace Control_RWdemo
                                 TabWriteCmd.Add(new Command("reading offset bytes", m_IntControl.get3000Command(IIDL_ReadBlock64_CMD, new byte[] { (byte)(thisBlock >> 8), (byte)(thisBlock & 0xFF) })));
                             }
                         }
-                        if (((m_Offset.BlockByteOffset + _length) % localByte) != 0)
+                        if (((m_Offset.BlockByteOffset + _length) % blockLength) != 0)
                         {
                             if (TabWriteCmd.Count < 1 || toBlock != thisBlock)
                             {
@@ -161,8 +161,8 @@ namespace Control_RWdemo
                                 }
                             }
                             m_Offset.CompleteLastBlockToWrite = true;
-                            m_Offset.NumBytesToComplete = localByte - (m_Offset.BlockByteOffset + _length) % localByte;
-                            m_Offset.NumBytesToCopy = (m_Offset.BlockByteOffset + _length) % localByte;
+                            m_Offset.NumBytesToComplete = blockLength - (m_Offset.BlockByteOffset + _length) % blockLength;
+                            m_Offset.NumBytesToCopy = (m_Offset.BlockByteOffset + _length) % blockLength;
                         }
                         BlockPayload.Clear();
                         for (int i = 0; i < m_Offset.BlockByteOffset; i++)
@@ -172,7 +172,7 @@ namespace Control_RWdemo
 
                         for (int block = thisBlock; block <= toBlock; block++)
                         {
-                            while (BlockPayload.Count < localByte)
+                            while (BlockPayload.Count < blockLength)
                             {
                                 if (localDataToWrite.Count > 0)
                                 {
@@ -209,21 +209,21 @@ namespace Control_RWdemo
                         switch (iso15693Flag)
                         {
                             case 0x81:
-                                localByte = 8;
+                                blockLength = 8;
                                 startBlockOffset = TagType.is_iIDF(_uid) == true ? (byte)0 : (byte)13;
                                 break;
                             case 0xA0:
-                                localByte = 8;
+                                blockLength = 8;
                                 startBlockOffset = 3;
                                 break;
                             default:
-                                localByte = 4;
+                                blockLength = 4;
                                 startBlockOffset = 0;
                                 break;
                         }
-                        var _thisBlock = _from / localByte;
-                        m_Offset.BlockByteOffset = _from % localByte;
-                        var _toBlock = (_from + _length - 1) / localByte;
+                        var _thisBlock = _from / blockLength;
+                        m_Offset.BlockByteOffset = _from % blockLength;
+                        var _toBlock = (_from + _length - 1) / blockLength;
                         _thisBlock += startBlockOffset;
                         _toBlock += startBlockOffset;
 
@@ -236,15 +236,15 @@ namespace Control_RWdemo
                                 {
                                     TabWriteCmd.Add(new Command("reading offset bytes", m_IntControl.get3000Command(ISO15693_ReadBlock_CMD, new byte[] { (byte)(_thisBlock) })));
                                 }
-                                if (((m_Offset.BlockByteOffset + _length) % localByte) != 0)
+                                if (((m_Offset.BlockByteOffset + _length) % blockLength) != 0)
                                 {
                                     if (TabWriteCmd.Count < 2 || _toBlock != _thisBlock)
                                     {
                                         TabWriteCmd.Add(new Command("reading bytes to complete block", m_IntControl.get3000Command(ISO15693_ReadBlock_CMD, new byte[] { (byte)(_toBlock) })));
                                     }
                                     m_Offset.CompleteLastBlockToWrite = true;
-                                    m_Offset.NumBytesToComplete = localByte - (m_Offset.BlockByteOffset + _length) % localByte;
-                                    m_Offset.NumBytesToCopy = (m_Offset.BlockByteOffset + _length) % localByte;
+                                    m_Offset.NumBytesToComplete = blockLength - (m_Offset.BlockByteOffset + _length) % blockLength;
+                                    m_Offset.NumBytesToCopy = (m_Offset.BlockByteOffset + _length) % blockLength;
                                 }
 
                                 BlockPayload.Clear();
@@ -255,7 +255,7 @@ namespace Control_RWdemo
 
                                 for (int block = _thisBlock; block <= _toBlock; block++)
                                 {
-                                    while (BlockPayload.Count < localByte)
+                                    while (BlockPayload.Count < blockLength)
                                     {
                                         if (localDataToWrite.Count > 0)
                                         {
@@ -293,7 +293,7 @@ namespace Control_RWdemo
                                                     StdParams.GET_byte, (byte)_thisBlock
                                                                                                                 })));
                                 }
-                                if (((m_Offset.BlockByteOffset + _length) % localByte) != 0)
+                                if (((m_Offset.BlockByteOffset + _length) % blockLength) != 0)
                                 {
                                     if (TabWriteCmd.Count < 2 || _toBlock != _thisBlock)
                                     {
@@ -305,8 +305,8 @@ namespace Control_RWdemo
                                                                                                                     })));
                                     }
                                     m_Offset.CompleteLastBlockToWrite = true;
-                                    m_Offset.NumBytesToComplete = localByte - ((m_Offset.BlockByteOffset + _length) % localByte);
-                                    m_Offset.NumBytesToCopy = (m_Offset.BlockByteOffset + _length) % localByte;
+                                    m_Offset.NumBytesToComplete = blockLength - ((m_Offset.BlockByteOffset + _length) % blockLength);
+                                    m_Offset.NumBytesToCopy = (m_Offset.BlockByteOffset + _length) % blockLength;
                                 }
 
                                 BlockPayload.Clear();
@@ -317,7 +317,7 @@ namespace Control_RWdemo
 
                                 for (int block = _thisBlock; block <= _toBlock; block++)
                                 {
-                                    while (BlockPayload.Count < localByte)
+                                    while (BlockPayload.Count < blockLength)
                                     {
                                         if (localDataToWrite.Count > 0)
                                         {
@@ -350,11 +350,11 @@ namespace Control_RWdemo
                         break;
 
                     case "search for iID-G transponder":
-                        localByte = 16;
+                        blockLength = 16;
                         startBlockOffset = 0;
-                        var iIDGcurrentBlock = _from / localByte;
-                        m_Offset.BlockByteOffset = _from % localByte;
-                        var iIDGendBlock = (_from + _length - 1) / localByte;
+                        var iIDGcurrentBlock = _from / blockLength;
+                        m_Offset.BlockByteOffset = _from % blockLength;
+                        var iIDGendBlock = (_from + _length - 1) / blockLength;
 
                         switch (m_IntControl.ConnectionSettings.ProtocolType)
                         {
@@ -365,15 +365,15 @@ namespace Control_RWdemo
                                 {
                                     TabWriteCmd.Add(new Command("reading offset bytes", m_IntControl.get3000Command(IIDG_ReadBlock16_CMD, new byte[] { 0x00, (byte)(iIDGcurrentBlock) })));
                                 }
-                                if (((m_Offset.BlockByteOffset + _length) % localByte) != 0)
+                                if (((m_Offset.BlockByteOffset + _length) % blockLength) != 0)
                                 {
                                     if (TabWriteCmd.Count < 1 || iIDGendBlock != iIDGcurrentBlock)
                                     {
                                         TabWriteCmd.Add(new Command("reading bytes to complete block", m_IntControl.get3000Command(IIDG_ReadBlock16_CMD, new byte[] { 0x00, (byte)(iIDGendBlock) })));
                                     }
                                     m_Offset.CompleteLastBlockToWrite = true;
-                                    m_Offset.NumBytesToComplete = localByte - (m_Offset.BlockByteOffset + _length) % localByte;
-                                    m_Offset.NumBytesToCopy = (m_Offset.BlockByteOffset + _length) % localByte;
+                                    m_Offset.NumBytesToComplete = blockLength - (m_Offset.BlockByteOffset + _length) % blockLength;
+                                    m_Offset.NumBytesToCopy = (m_Offset.BlockByteOffset + _length) % blockLength;
                                 }
 
                                 BlockPayload.Clear();
@@ -384,7 +384,7 @@ namespace Control_RWdemo
 
                                 for (int block = iIDGcurrentBlock; block <= iIDGendBlock; block++)
                                 {
-                                    while (BlockPayload.Count < localByte)
+                                    while (BlockPayload.Count < blockLength)
                                     {
                                         if (localDataToWrite.Count > 0)
                                         {
@@ -417,11 +417,11 @@ namespace Control_RWdemo
                         }
                         break;
                     case "search for ISO14443-A transponder":
-                        localByte = 4;
+                        blockLength = 4;
                         startBlockOffset = 4;
-                        var ISO14443AcurrentBlock = _from / localByte;
-                        m_Offset.BlockByteOffset = _from % localByte;
-                        var ISO14443AendBlock = (_from + _length - 1) / localByte;
+                        var ISO14443AcurrentBlock = _from / blockLength;
+                        m_Offset.BlockByteOffset = _from % blockLength;
+                        var ISO14443AendBlock = (_from + _length - 1) / blockLength;
                         ISO14443AcurrentBlock += startBlockOffset;
                         ISO14443AendBlock += startBlockOffset;
                         switch (m_IntControl.ConnectionSettings.ProtocolType)
@@ -433,7 +433,7 @@ namespace Control_RWdemo
                                 {
                                     TabWriteCmd.Add(new Command("reading offset bytes", m_IntControl.get3000Command(ISO14443A_ReadBlock16_CMD, new byte[] { (byte)(ISO14443AcurrentBlock) })));
                                 }
-                                if (((m_Offset.BlockByteOffset + _length) % localByte) != 0)
+                                if (((m_Offset.BlockByteOffset + _length) % blockLength) != 0)
                                 {
                                     m_Offset.ISO14443Operation = true;
                                     if (TabWriteCmd.Count < 1 || ISO14443AcurrentBlock != ISO14443AendBlock)
@@ -441,8 +441,8 @@ namespace Control_RWdemo
                                         TabWriteCmd.Add(new Command("reading bytes to complete block", m_IntControl.get3000Command(ISO14443A_ReadBlock16_CMD, new byte[] { (byte)(ISO14443AendBlock) })));
                                     }
                                     m_Offset.CompleteLastBlockToWrite = true;
-                                    m_Offset.NumBytesToComplete = localByte - (m_Offset.BlockByteOffset + _length) % localByte;
-                                    m_Offset.NumBytesToCopy = (m_Offset.BlockByteOffset + _length) % localByte;
+                                    m_Offset.NumBytesToComplete = blockLength - (m_Offset.BlockByteOffset + _length) % blockLength;
+                                    m_Offset.NumBytesToCopy = (m_Offset.BlockByteOffset + _length) % blockLength;
                                 }
 
                                 BlockPayload.Clear();
@@ -453,7 +453,7 @@ namespace Control_RWdemo
 
                                 for (int block = ISO14443AcurrentBlock; block <= ISO14443AendBlock; block++)
                                 {
-                                    while (BlockPayload.Count < localByte)
+                                    while (BlockPayload.Count < blockLength)
                                     {
                                         if (localDataToWrite.Count > 0)
                                         {
@@ -484,11 +484,11 @@ namespace Control_RWdemo
                         }
                         break;
                     case "search for ISO14443-B transponder":
-                        localByte = 32;
+                        blockLength = 32;
                         startBlockOffset = 0;
-                        var ISO14443BcurrentBlock = _from / localByte;
-                        m_Offset.BlockByteOffset = _from % localByte;
-                        var ISO14443BendBlock = (_from + _length - 1) / localByte;
+                        var ISO14443BcurrentBlock = _from / blockLength;
+                        m_Offset.BlockByteOffset = _from % blockLength;
+                        var ISO14443BendBlock = (_from + _length - 1) / blockLength;
                         ISO14443BcurrentBlock += startBlockOffset;
                         ISO14443BendBlock += startBlockOffset;
                         switch (m_IntControl.ConnectionSettings.ProtocolType)
@@ -505,7 +505,7 @@ namespace Control_RWdemo
 
                                     TabWriteCmd.Add(new Command("reading offset bytes", m_IntControl.get3000Command(ISO14443B_ReadBlock32_CMD, BlockAndPowerIndex)));
                                 }
-                                if (((m_Offset.BlockByteOffset + _length) % localByte) != 0)
+                                if (((m_Offset.BlockByteOffset + _length) % blockLength) != 0)
                                 {
                                     if (TabWriteCmd.Count < 1 || ISO14443BendBlock != ISO14443BcurrentBlock)
                                     {
@@ -515,8 +515,8 @@ namespace Control_RWdemo
                                         TabWriteCmd.Add(new Command("reading bytes to complete block", m_IntControl.get3000Command(ISO14443B_ReadBlock32_CMD, BlockAndPowerIndex)));
                                     }
                                     m_Offset.CompleteLastBlockToWrite = true;
-                                    m_Offset.NumBytesToComplete = localByte - (m_Offset.BlockByteOffset + _length) % localByte;
-                                    m_Offset.NumBytesToCopy = (m_Offset.BlockByteOffset + _length) % localByte;
+                                    m_Offset.NumBytesToComplete = blockLength - (m_Offset.BlockByteOffset + _length) % blockLength;
+                                    m_Offset.NumBytesToCopy = (m_Offset.BlockByteOffset + _length) % blockLength;
                                 }
 
                                 BlockPayload.Clear();
@@ -527,7 +527,7 @@ namespace Control_RWdemo
 
                                 for (int block = ISO14443BcurrentBlock; block <= ISO14443BendBlock; block++)
                                 {
-                                    while (BlockPayload.Count < localByte)
+                                    while (BlockPayload.Count < blockLength)
                                     {
                                         if (localDataToWrite.Count > 0)
                                         {
@@ -598,11 +598,11 @@ namespace Control_RWdemo
                                 }
                             }
                         }
-                        localByte = 2;
+                        blockLength = 2;
                         startBlockOffset = 0;
-                        var EPCcurrentBlock = _from / localByte;
-                        m_Offset.BlockByteOffset = _from % localByte;
-                        var EPCendBlock = (_from + _length - 1) / localByte;
+                        var EPCcurrentBlock = _from / blockLength;
+                        m_Offset.BlockByteOffset = _from % blockLength;
+                        var EPCendBlock = (_from + _length - 1) / blockLength;
                         var abTagId = new List<Byte>();
 
                         if (_uid.Length > 31)
@@ -626,7 +626,7 @@ namespace Control_RWdemo
 
                             TabWriteCmd.Add(new Command("reading offset bytes", m_IntControl.getv4Command(0x30, v4_EPC_ReadWords_CMDs, abTagId.ToArray())));
                         }
-                        if (((m_Offset.BlockByteOffset + _length) % localByte) != 0)
+                        if (((m_Offset.BlockByteOffset + _length) % blockLength) != 0)
                         {
                             if (TabWriteCmd.Count < 1 || EPCendBlock != EPCcurrentBlock)
                             {
@@ -642,8 +642,8 @@ namespace Control_RWdemo
                                 TabWriteCmd.Add(new Command("reading bytes to complete block", m_IntControl.getv4Command(0x30, v4_EPC_ReadWords_CMDs, abTagId.ToArray())));
                             }
                             m_Offset.CompleteLastBlockToWrite = true;
-                            m_Offset.NumBytesToComplete = localByte - (m_Offset.BlockByteOffset + _length) % localByte;
-                            m_Offset.NumBytesToCopy = (m_Offset.BlockByteOffset + _length) % localByte;
+                            m_Offset.NumBytesToComplete = blockLength - (m_Offset.BlockByteOffset + _length) % blockLength;
+                            m_Offset.NumBytesToCopy = (m_Offset.BlockByteOffset + _length) % blockLength;
                         }
 
                         BlockPayload.Clear();
@@ -654,7 +654,7 @@ namespace Control_RWdemo
 
                         for (int block = EPCcurrentBlock; block <= EPCendBlock; block++)
                         {
-                            while (BlockPayload.Count < localByte)
+                            while (BlockPayload.Count < blockLength)
                             {
                                 if (localDataToWrite.Count > 0)
                                 {
