@@ -287,12 +287,12 @@ namespace Control_RWdemo
               {
                 if (_antenna == 0x80)
                 {
-                  commandList.Add(new Command($"{"select IND 0906 Antenna_"}0x{_antenna:X2}",
+                  commandList.Add(new Command($"select IND 0906 Antenna_0x{_antenna:X2}",
                                               m_IntControl.getv4Command(0x10, iIDv4.Reader_CMDs.SelectAntenna, new byte[3] { iIDv4.StdParams.SET_byte, 0x01, 0x01 })));
                 }
                 else
                 {
-                  commandList.Add(new Command($"{"select IND 0906 Antenna_"}0x{_antenna:X2}",
+                  commandList.Add(new Command($"select IND 0906 Antenna_0x{_antenna:X2}",
                                               m_IntControl.getv4Command(0x10, iIDv4.Reader_CMDs.SelectAntenna, new byte[2] { iIDv4.StdParams.SET_byte, _antenna })));
                 }
               }
