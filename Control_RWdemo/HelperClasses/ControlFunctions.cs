@@ -220,20 +220,17 @@ namespace Control_RWdemo.HelperClasses
                 #region Determination of _collection type
                 if (_collection[0] is Control_RWdemo.SecondaryControls.DataControl_Hex)
                 {
-                    var controlsHex = HexControlFunctions.GetControls(_collection);
-                    return controlsHex;
+                    return HexControlFunctions.GetControls(_collection);
                 }
 
                 if (_collection[0] is Control_RWdemo.SecondaryControls.DataControl_Text)
                 {
-                    var controlsText = TextControlFunctions.GetControls(_collection);
-                    return controlsText;
+                    return TextControlFunctions.GetControls(_collection);
                 }
 
                 if (_collection[0] is Control_RWdemo.SecondaryControls.DataControl_Types)
                 {
-                    var controlsTypes = TypesControlFunctions.GetControls(_collection);
-                    return controlsTypes;
+                    return TypesControlFunctions.GetControls(_collection);
                 }
                 #endregion
             }

@@ -132,8 +132,7 @@ namespace Control_RWdemo.SecondaryControls
     {
       get
       {
-        String result = textblock_Title.Text.ToString();
-        return result;
+        return textblock_Title.Text.ToString();
       }
       set { textblock_Title.Text = value; }
     }
