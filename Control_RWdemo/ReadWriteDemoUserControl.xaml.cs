@@ -343,16 +343,16 @@ namespace Control_RWdemo
                 x_length++;
               }
 
-              int tags = x_length / 64;
+              int reads = x_length / 64;
               if (x_length % 64 != 0)
               {
-                tags++;
+                reads++;
               }
 
-              List<int> tagsAddress = new List<int>() { blockOfFrom };
-              for (int j = 1; j < tags; j++)
+              List<int> readAddresses = new List<int>() { blockOfFrom };
+              for (int j = 1; j < reads; j++)
               {
-                tagsAddress.Add(blockOfFrom + (32 * j));
+                readAddresses.Add(blockOfFrom + (32 * j));
               }
 
               List<byte> lb = new List<byte>();
@@ -360,21 +360,21 @@ namespace Control_RWdemo
               byte BlocksToRead = 32;
               int i;
 
-              for (i = 0; i < tags - 1; i++)
+              for (i = 0; i < reads - 1; i++)
               {
                 lb.Clear();
                 lb.Add(0x01);
                 lb.Add(0x03);
-                lb.Add((byte)(tagsAddress[i] >> 16));
-                lb.Add((byte)(tagsAddress[i] >> 8));
-                lb.Add((byte)(tagsAddress[i]));
+                lb.Add((byte)(readAddresses[i] >> 16));
+                lb.Add((byte)(readAddresses[i] >> 8));
+                lb.Add((byte)(readAddresses[i]));
                 lb.Add(BlocksToRead);
                 lb.AddRange(_uid);
 
                 commandList.Add(new Command("reading EPC UHF words", m_IntControl.getv4Command(0x30, ReadCommandBytes.v4_EPC_ReadWords_CMDs, lb.ToArray())));
               }
 
-              x_length = x_length - ((tags - 1) * 64);
+              x_length = x_length - ((reads - 1) * 64);
               BlocksToRead = (byte)(x_length / 2);
 
               if (x_length % 2 != 0)
@@ -385,9 +385,9 @@ namespace Control_RWdemo
               lb.Clear();
               lb.Add(0x01);
               lb.Add(0x03);
-              lb.Add((byte)(tagsAddress[tagsAddress.Count - 1] >> 16));
-              lb.Add((byte)(tagsAddress[tagsAddress.Count - 1] >> 8));
-              lb.Add((byte)(tagsAddress[tagsAddress.Count - 1]));
+              lb.Add((byte)(readAddresses[readAddresses.Count - 1] >> 16));
+              lb.Add((byte)(readAddresses[readAddresses.Count - 1] >> 8));
+              lb.Add((byte)(readAddresses[readAddresses.Count - 1]));
               lb.Add(BlocksToRead);
               lb.AddRange(_uid);
 
