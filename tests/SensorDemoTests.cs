@@ -1,4 +1,4 @@
-// Part 003 (sensor demo): the jobs its non-WPF classes carry, and the rules they rest on.
+// Sensor demo: the jobs its non-WPF classes carry, and the rules they rest on.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,7 +6,7 @@ using Control_SENSORdemo.HelperClasses;
 using Control_SENSORdemo.Settings;
 using Xunit;
 
-public class Part003Tests
+public class SensorDemoTests
 {
     static byte[] T200Item(string type, float value) =>
         System.Text.Encoding.ASCII.GetBytes(type.PadRight(4)).Concat(BitConverter.GetBytes(value)).ToArray();
@@ -101,7 +101,7 @@ public class Part003Tests
     [Fact]
     public void SettingsOfVersion3MoveTheChargeTime()
     {
-        string app = "Part003Tests";
+        string app = "SensorDemoTests";
         new SensorDemoSettings { SettingsVersion = 3, T412_02_ChargeTime_ms = 450, T4xx_ChargeTime_ms = 300, PressureUnit = PressureUnits.kPa }.Save(app);
 
         SensorDemoSettings s = SensorDemoSettings.Load(app);
