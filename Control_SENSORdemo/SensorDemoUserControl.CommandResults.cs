@@ -281,11 +281,11 @@ namespace Control_SENSORdemo
                         { // UHF EPC TELID found
                             try 
                             {
-                                // The name is split on '_'. Part 1 is parsed as a hex length, and
-                                // part 2 is a hex string holding the 6-bit packed tag ID. A name
-                                // with fewer parts throws inside this try and is ignored.
+                                // The name is split on '_'. Part 1 is parsed as the hex antenna
+                                // port, and part 2 is a hex string holding the 6-bit packed tag ID.
+                                // A name with fewer parts throws inside this try and is ignored.
                                 string[] split = e.OperationName.Split('_');
-                                if (!int.TryParse(split[1], NumberStyles.HexNumber, CultureInfo.CurrentCulture, out int textLength)) textLength = 0;  
+                                if (!int.TryParse(split[1], NumberStyles.HexNumber, CultureInfo.CurrentCulture, out int antennaPort)) antennaPort = 0;  
                                 
                                 string s = split[2];
                                 int offset = 0;

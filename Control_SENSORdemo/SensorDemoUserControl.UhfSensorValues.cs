@@ -28,11 +28,11 @@ namespace Control_SENSORdemo
             string[] splitted = _operationName.Split('_');
             if (splitted.Length < 3) return;
 
-            string uid_as_string = splitted[0] + "_";
-            int baudrate;
-            if (!Int32.TryParse(splitted[1], NumberStyles.HexNumber, CultureInfo.CurrentCulture, out baudrate))
+            string operationPrefix = splitted[0] + "_";
+            int antennaPort;
+            if (!Int32.TryParse(splitted[1], NumberStyles.HexNumber, CultureInfo.CurrentCulture, out antennaPort))
             {
-                baudrate = 0;
+                antennaPort = 0;
             }
 
             string uid_as_HEXstring = splitted[2];
@@ -48,7 +48,7 @@ namespace Control_SENSORdemo
             Control4Var hostControl
                 = this.FindCustomControl_UHF(uid.ProductGroup, uid.ProductCode, uid.ProductVersion, uid.SerNum);
             double temp;
-            switch (uid_as_string)
+            switch (operationPrefix)
             {
 
                 // TELID403 sensor_
@@ -68,7 +68,7 @@ namespace Control_SENSORdemo
                         SensorMeasurement measurement
                             = new SensorMeasurement(
                                 new SensorValue(PhysicalSizes.IO, temp, ""));
-                        hostControl.AddNewSensorMeasurement(measurement, baudrate, this.m_beepEnabled);
+                        hostControl.AddNewSensorMeasurement(measurement, antennaPort, this.m_beepEnabled);
                         this.TracerLogResults(measurement);
                         this.StartValueLEDStoryboard();
 
@@ -97,7 +97,7 @@ namespace Control_SENSORdemo
                             SensorMeasurement measurement
                                 = new SensorMeasurement(
                                     new SensorValue(PhysicalSizes.Temperature, temp, m_Settings.GetTempUnitString()));
-                            hostControl.AddNewSensorMeasurement(measurement, baudrate, this.m_beepEnabled);
+                            hostControl.AddNewSensorMeasurement(measurement, antennaPort, this.m_beepEnabled);
                             this.TracerLogResults(measurement);
                             this.StartValueLEDStoryboard();
 
@@ -153,7 +153,7 @@ namespace Control_SENSORdemo
                         SensorMeasurement measurement
                             = new SensorMeasurement(
                                 new SensorValue(PhysicalSizes.Temperature, temp, m_Settings.GetTempUnitString()));
-                        hostControl.AddNewSensorMeasurement(measurement, baudrate, this.m_beepEnabled);
+                        hostControl.AddNewSensorMeasurement(measurement, antennaPort, this.m_beepEnabled);
                         this.TracerLogResults(measurement);
                         this.StartValueLEDStoryboard();
 
@@ -211,7 +211,7 @@ namespace Control_SENSORdemo
                         SensorMeasurement measurement
                             = new SensorMeasurement(
                                 new SensorValue(PhysicalSizes.Temperature, temp, m_Settings.GetTempUnitString()));
-                        hostControl.AddNewSensorMeasurement(measurement, baudrate, this.m_beepEnabled);
+                        hostControl.AddNewSensorMeasurement(measurement, antennaPort, this.m_beepEnabled);
                         this.TracerLogResults(measurement);
                         this.StartValueLEDStoryboard();
 
@@ -251,7 +251,7 @@ namespace Control_SENSORdemo
                         SensorMeasurement measurement
                             = new SensorMeasurement(
                                 new SensorValue(PhysicalSizes.Temperature, temp, m_Settings.GetTempUnitString()));
-                        hostControl.AddNewSensorMeasurement(measurement, baudrate, this.m_beepEnabled);
+                        hostControl.AddNewSensorMeasurement(measurement, antennaPort, this.m_beepEnabled);
                         this.TracerLogResults(measurement);
                         this.StartValueLEDStoryboard();
 
@@ -283,7 +283,7 @@ namespace Control_SENSORdemo
                         SensorMeasurement measurement
                             = new SensorMeasurement(
                                 new SensorValue(PhysicalSizes.HumidityIndex, temp, ""));
-                        hostControl.AddNewSensorMeasurement(measurement, baudrate, this.m_beepEnabled);
+                        hostControl.AddNewSensorMeasurement(measurement, antennaPort, this.m_beepEnabled);
                         this.TracerLogResults(measurement);
                         this.StartValueLEDStoryboard();
                     }
@@ -308,7 +308,7 @@ namespace Control_SENSORdemo
                         SensorMeasurement measurement
                             = new SensorMeasurement(
                                 new SensorValue(PhysicalSizes.IO, temp, ""));
-                        hostControl.AddNewSensorMeasurement(measurement, baudrate, this.m_beepEnabled);
+                        hostControl.AddNewSensorMeasurement(measurement, antennaPort, this.m_beepEnabled);
                         this.TracerLogResults(measurement);
                         this.StartValueLEDStoryboard();
                     }
@@ -364,7 +364,7 @@ namespace Control_SENSORdemo
                         SensorMeasurement measurement
                             = new SensorMeasurement(
                                 new SensorValue(PhysicalSizes.Temperature, temp, m_Settings.GetTempUnitString()));
-                        hostControl.AddNewSensorMeasurement(measurement, baudrate, this.m_beepEnabled);
+                        hostControl.AddNewSensorMeasurement(measurement, antennaPort, this.m_beepEnabled);
                         this.TracerLogResults(measurement);
                         this.StartValueLEDStoryboard();
                     }
@@ -399,7 +399,7 @@ namespace Control_SENSORdemo
                         SensorMeasurement measurement
                             = new SensorMeasurement(
                                 new SensorValue(PhysicalSizes.ElecVoltage, temp, UnitStrings.GetUnitString(Units.EV_Volts)));
-                        hostControl.AddNewSensorMeasurement(measurement, baudrate, this.m_beepEnabled);
+                        hostControl.AddNewSensorMeasurement(measurement, antennaPort, this.m_beepEnabled);
                         this.TracerLogResults(measurement);
                         this.StartValueLEDStoryboard();
 
@@ -442,7 +442,7 @@ namespace Control_SENSORdemo
                         SensorMeasurement measurement
                             = new SensorMeasurement(
                                 new SensorValue(PhysicalSizes.Temperature, temp, m_Settings.GetTempUnitString()));
-                        hostControl.AddNewSensorMeasurement(measurement, baudrate, this.m_beepEnabled);
+                        hostControl.AddNewSensorMeasurement(measurement, antennaPort, this.m_beepEnabled);
                         this.TracerLogResults(measurement);
                         this.StartValueLEDStoryboard();
                     }
@@ -495,7 +495,7 @@ namespace Control_SENSORdemo
                         SensorMeasurement measurement
                             = new SensorMeasurement(
                                 new SensorValue(PhysicalSizes.Temperature, temp, m_Settings.GetTempUnitString()));
-                        hostControl.AddNewSensorMeasurement(measurement, baudrate, this.m_beepEnabled);
+                        hostControl.AddNewSensorMeasurement(measurement, antennaPort, this.m_beepEnabled);
                         this.TracerLogResults(measurement);
                         this.StartValueLEDStoryboard();
 
@@ -540,7 +540,7 @@ namespace Control_SENSORdemo
                         SensorMeasurement measurement
                             = new SensorMeasurement(
                                 new SensorValue(PhysicalSizes.ElecVoltage, temp, UnitStrings.GetUnitString(Units.EV_Volts)));
-                        hostControl.AddNewSensorMeasurement(measurement, baudrate, this.m_beepEnabled);
+                        hostControl.AddNewSensorMeasurement(measurement, antennaPort, this.m_beepEnabled);
                         this.TracerLogResults(measurement);
                         this.StartValueLEDStoryboard();
                     }
@@ -589,7 +589,7 @@ namespace Control_SENSORdemo
                             = new SensorMeasurement(
                                 new SensorValue(PhysicalSizes.ElecVoltage, temp, UnitStrings.GetUnitString(Units.EV_Volts)),
                                 new SensorValue(PhysicalSizes.Temperature, double.NaN, m_Settings.GetTempUnitString()));
-                        hostControl.AddNewSensorMeasurement(measurement, baudrate, this.m_beepEnabled);
+                        hostControl.AddNewSensorMeasurement(measurement, antennaPort, this.m_beepEnabled);
                         this.TracerLogResults(measurement);
                         this.StartValueLEDStoryboard();
 
@@ -644,7 +644,7 @@ namespace Control_SENSORdemo
                             = new SensorMeasurement(
                                 new SensorValue(PhysicalSizes.ElecVoltage, double.NaN, UnitStrings.GetUnitString(Units.EV_Volts)),
                                 new SensorValue(PhysicalSizes.Temperature, temp, m_Settings.GetTempUnitString()));
-                        hostControl.AddNewSensorMeasurement(measurement, baudrate, this.m_beepEnabled);
+                        hostControl.AddNewSensorMeasurement(measurement, antennaPort, this.m_beepEnabled);
                         this.TracerLogResults(measurement);
                         this.StartValueLEDStoryboard();
 
@@ -693,7 +693,7 @@ namespace Control_SENSORdemo
                         SensorMeasurement measurement
                             = new SensorMeasurement(
                                 new SensorValue(PhysicalSizes.UNKNOWN, temp, ""));
-                        hostControl.AddNewSensorMeasurement(measurement, baudrate, this.m_beepEnabled);
+                        hostControl.AddNewSensorMeasurement(measurement, antennaPort, this.m_beepEnabled);
                         this.TracerLogResults(measurement);
                         this.StartValueLEDStoryboard();
                     }
@@ -765,7 +765,7 @@ namespace Control_SENSORdemo
 
                                 }
 
-                                hostControl.AddNewSensorMeasurement(measurementAcc, baudrate, this.m_beepEnabled);
+                                hostControl.AddNewSensorMeasurement(measurementAcc, antennaPort, this.m_beepEnabled);
                                 this.TracerLogResults(measurementAcc);
                                 this.StartValueLEDStoryboard();
 
@@ -877,7 +877,7 @@ namespace Control_SENSORdemo
                                     new SensorValue(PhysicalSizes.Temperature, temp, m_Settings.GetTempUnitString()),
                                     new SensorValue(PhysicalSizes.RelativeHumidity, per1, UnitStrings.GetUnitString(Units.RH_Percentage)),
                                     new SensorValue(PhysicalSizes.AirPressure, var3, m_Settings.GetPressureUnitString()));
-                            hostControl.AddNewSensorMeasurement(measurement, baudrate, this.m_beepEnabled);
+                            hostControl.AddNewSensorMeasurement(measurement, antennaPort, this.m_beepEnabled);
                             this.TracerLogResults(measurement);
                         }
                         if (uid.ProductCode == 'C')
@@ -889,7 +889,7 @@ namespace Control_SENSORdemo
                                 = new SensorMeasurement(
                                     new SensorValue(PhysicalSizes.Temperature, temp, m_Settings.GetTempUnitString()),
                                     new SensorValue(PhysicalSizes.RelativeHumidity, per1, UnitStrings.GetUnitString(Units.RH_Percentage)));
-                            hostControl.AddNewSensorMeasurement(measurement, baudrate, this.m_beepEnabled);
+                            hostControl.AddNewSensorMeasurement(measurement, antennaPort, this.m_beepEnabled);
                             this.TracerLogResults(measurement);
                         }
                         if (uid.ProductCode == 'D')
@@ -902,7 +902,7 @@ namespace Control_SENSORdemo
                                 = new SensorMeasurement(
                                     new SensorValue(PhysicalSizes.AirPressure, var3, m_Settings.GetPressureUnitString()),
                                     new SensorValue(PhysicalSizes.Temperature, temp, m_Settings.GetTempUnitString()));
-                            hostControl.AddNewSensorMeasurement(measurement, baudrate, this.m_beepEnabled);
+                            hostControl.AddNewSensorMeasurement(measurement, antennaPort, this.m_beepEnabled);
                             this.TracerLogResults(measurement);
                         }
                         this.StartValueLEDStoryboard();
@@ -951,7 +951,7 @@ namespace Control_SENSORdemo
                         SensorMeasurement measurement
                             = new SensorMeasurement(
                                 new SensorValue(PhysicalSizes.LightIntensity, temp, UnitStrings.GetUnitString(Units.LI_lux)));
-                        hostControl.AddNewSensorMeasurement(measurement, baudrate, this.m_beepEnabled);
+                        hostControl.AddNewSensorMeasurement(measurement, antennaPort, this.m_beepEnabled);
                         this.TracerLogResults(measurement);
                         this.StartValueLEDStoryboard();
 
@@ -1000,7 +1000,7 @@ namespace Control_SENSORdemo
                         SensorMeasurement measurement
                             = new SensorMeasurement(
                                 new SensorValue(PhysicalSizes.UVindex, temp, UnitStrings.GetUnitString(Units.UV_UVI)));
-                        hostControl.AddNewSensorMeasurement(measurement, baudrate, this.m_beepEnabled);
+                        hostControl.AddNewSensorMeasurement(measurement, antennaPort, this.m_beepEnabled);
                         this.TracerLogResults(measurement);
                         this.StartValueLEDStoryboard();
 
@@ -1049,7 +1049,7 @@ namespace Control_SENSORdemo
                             = new SensorMeasurement(
                                 new SensorValue(PhysicalSizes.LightIntensity, temp, UnitStrings.GetUnitString(Units.LI_lux)),
                                 new SensorValue(PhysicalSizes.UVindex, double.NaN, UnitStrings.GetUnitString(Units.UV_UVI)));
-                        hostControl.AddNewSensorMeasurement(measurement, baudrate, this.m_beepEnabled);
+                        hostControl.AddNewSensorMeasurement(measurement, antennaPort, this.m_beepEnabled);
                         this.TracerLogResults(measurement);
                         this.StartValueLEDStoryboard();
 
@@ -1099,7 +1099,7 @@ namespace Control_SENSORdemo
                             = new SensorMeasurement(
                                 new SensorValue(PhysicalSizes.LightIntensity, double.NaN, UnitStrings.GetUnitString(Units.LI_lux)),
                                 new SensorValue(PhysicalSizes.UVindex, temp, UnitStrings.GetUnitString(Units.UV_UVI)));
-                        hostControl.AddNewSensorMeasurement(measurement, baudrate, this.m_beepEnabled);
+                        hostControl.AddNewSensorMeasurement(measurement, antennaPort, this.m_beepEnabled);
                         this.TracerLogResults(measurement);
                         this.StartValueLEDStoryboard();
 
@@ -1167,7 +1167,7 @@ namespace Control_SENSORdemo
                             = new SensorMeasurement(
                                 new SensorValue(PhysicalSizes.UNKNOWN, int16_SecStateVal, ""),
                                 new SensorValue(PhysicalSizes.Temperature, temperature, UnitStrings.GetUnitString(Units.Temp_GradCelsius)));
-                        hostControl.AddNewSensorMeasurement(measurement, baudrate, this.m_beepEnabled);
+                        hostControl.AddNewSensorMeasurement(measurement, antennaPort, this.m_beepEnabled);
                         this.TracerLogResults(measurement);
                         this.StartValueLEDStoryboard();
 
@@ -1271,7 +1271,7 @@ namespace Control_SENSORdemo
                             = new SensorMeasurement(
                                 new SensorValue(PhysicalSizes.AirPressure, values[0], m_Settings.GetPressureUnitString()),
                                 new SensorValue(PhysicalSizes.Temperature, values[1], m_Settings.GetTempUnitString()));
-                        hostControl.AddNewSensorMeasurement(measurement, baudrate, this.m_beepEnabled);
+                        hostControl.AddNewSensorMeasurement(measurement, antennaPort, this.m_beepEnabled);
                         this.TracerLogResults(measurement);
                         this.StartValueLEDStoryboard();
 
@@ -1350,7 +1350,7 @@ namespace Control_SENSORdemo
                             = new SensorMeasurement(
                                 new SensorValue(PhysicalSizes.AirPressure, values[0], m_Settings.GetPressureUnitString()),
                                 new SensorValue(PhysicalSizes.Temperature, values[1], m_Settings.GetTempUnitString()));
-                        hostControl.AddNewSensorMeasurement(measurement, baudrate, this.m_beepEnabled);
+                        hostControl.AddNewSensorMeasurement(measurement, antennaPort, this.m_beepEnabled);
                         this.TracerLogResults(measurement);
                         this.StartValueLEDStoryboard();
 
@@ -1436,7 +1436,7 @@ namespace Control_SENSORdemo
                             = new SensorMeasurement(
                                 new SensorValue(PhysicalSizes.AirPressure, values[0], m_Settings.GetPressureUnitString()),
                                 new SensorValue(PhysicalSizes.Temperature, values[1], m_Settings.GetTempUnitString()));
-                        hostControl.AddNewSensorMeasurement(measurement, baudrate, this.m_beepEnabled);
+                        hostControl.AddNewSensorMeasurement(measurement, antennaPort, this.m_beepEnabled);
                         this.TracerLogResults(measurement);
                         this.StartValueLEDStoryboard();
 
@@ -1522,7 +1522,7 @@ namespace Control_SENSORdemo
                             = new SensorMeasurement(
                                 new SensorValue(PhysicalSizes.AirPressure, values[0], m_Settings.GetPressureUnitString()),
                                 new SensorValue(PhysicalSizes.Temperature, values[1], m_Settings.GetTempUnitString()));
-                        hostControl.AddNewSensorMeasurement(measurement, baudrate, this.m_beepEnabled);
+                        hostControl.AddNewSensorMeasurement(measurement, antennaPort, this.m_beepEnabled);
                         this.TracerLogResults(measurement);
                         this.StartValueLEDStoryboard();
 
@@ -1571,7 +1571,7 @@ namespace Control_SENSORdemo
                                 = new SensorMeasurement(
                                     new SensorValue(PhysicalSizes.UNKNOWN, int16_SecStateVal, ""),
                                     new SensorValue(PhysicalSizes.Temperature, temperature, UnitStrings.GetUnitString(Units.Temp_GradCelsius)));
-                            hostControl.AddNewSensorMeasurement(measurement, baudrate, this.m_beepEnabled);
+                            hostControl.AddNewSensorMeasurement(measurement, antennaPort, this.m_beepEnabled);
                             this.TracerLogResults(measurement);
                             this.StartValueLEDStoryboard();
 
