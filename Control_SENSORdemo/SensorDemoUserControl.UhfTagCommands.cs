@@ -84,10 +84,9 @@ namespace Control_SENSORdemo
               */
 
             byte l_PC_EPC_Length = 0;
-            // Despite its name, this first byte is the antenna count of the report. It only
-            // decides whether the found indicator starts; the real port numbers are read per group
-            // inside the loop.
-            byte l_currentAntenna = _epcReadResponse[0];
+            // The first byte is the antenna count of the report. It only decides whether the found
+            // indicator starts; the real port numbers are read per group inside the loop.
+            byte l_NumberOfAntennasFound = _epcReadResponse[0];
             byte l_NumberOfTagsFoundPerAntenna = 0;
             byte l_currentAntennaPortNumber = 0;
             // Starts at Double.MinValue and is never reset per tag. A tag whose RSSI is not
@@ -119,10 +118,10 @@ namespace Control_SENSORdemo
 
             // A non-zero antenna count means at least one antenna reported tags, so the found
             // indicator animation starts before parsing begins.
-            if (l_currentAntenna > 0)
+            if (l_NumberOfAntennasFound > 0)
                 StartFoundLEDStoryboard();
 
-            l_EpcList.RemoveAt(0); // first byte / l_currentAntenna is for amount of found antennas
+            l_EpcList.RemoveAt(0); // first byte / l_NumberOfAntennasFound is for amount of found antennas
 
             // Each pass consumes one antenna group: a port byte, a tag-count byte and then the tag
             // records. For example, after the count byte is removed, the bytes 02 03 mean port
