@@ -23,11 +23,11 @@ namespace Control_SENSORdemo
         {
             microsensys.DevTools.Tracer.WriteLine(String.Format("FoundUhfCalib. OpName: {0}, {1}", _operationName, microsensys.DevTools.Converter.HEXString.FromByteArray(_response, " ")));
             string realOpName = _operationName.Substring(0, (_operationName.IndexOf("_") + 1));
-            string responseHexString = _operationName.Substring(_operationName.IndexOf("_") + 1);
+            string uidHexString = _operationName.Substring(_operationName.IndexOf("_") + 1);
 
             int uidStart = 0;
             UID_QCMICS uid = new UID_QCMICS(microsensys.DevTools.Converter.ASCII_6bit.ToASCIIString(
-                                        microsensys.DevTools.Converter.HEXString.ToByteArray(responseHexString), uidStart));
+                                        microsensys.DevTools.Converter.HEXString.ToByteArray(uidHexString), uidStart));
             if (uid == null) { return; }
 
             SecondaryControls.Control4Var tempControl = FindCustomControl_UHF(uid.ProductGroup, uid.ProductCode, uid.ProductVersion, uid.SerNum);
