@@ -91,12 +91,12 @@ namespace Control_SENSORdemo
                     List<Command> lst = new List<Command>();
                     switch (m_IntControl.ConnectionSettings.InterfaceType)
                     {
-                        case 1356:
+                        case (short)microsensys.DevTools.Communication.InterfaceControl.InterfaceType.HF:
                             {
                                 lst.Add(new Command("Stopped by user", iID3000Pro.CMDs.Reader_ReadReaderID(m_IntControl.IsBTDevice)));
                                 break;
                             }
-                        case 868:
+                        case (short)microsensys.DevTools.Communication.InterfaceControl.InterfaceType.UHF:
                             {
                                 lst.Add(new Command("Set RF State OFF", m_IntControl.getv4Command(0x10, iIDv4.Reader_CMDs.GetSetRFState, new byte[2] { 0x10, 0x00 }), null, new CommandInfo.ErrorHandling(true, true)));
                                 lst.Add(new Command("Stopped by user", iIDv4.CMDs.Reader_ReadReaderID()));
@@ -203,7 +203,7 @@ namespace Control_SENSORdemo
             List<Command> lst = new List<Command>();
 
             //start procedure none iIDRC-version
-            if (m_IntControl.ConnectionSettings.InterfaceType == 868)
+            if (m_IntControl.ConnectionSettings.InterfaceType == (short)microsensys.DevTools.Communication.InterfaceControl.InterfaceType.UHF)
             {
                 if (m_ReaderInfo.HasMultipleAntenna == true)
                 {

@@ -128,7 +128,7 @@ namespace Control_SENSORdemo
                             // The interface type decides how the search response is parsed: 868
                             // goes to the EPC path, and anything else goes to the UID path, which
                             // is FoundUID below.
-                            if (m_IntControl.ConnectionSettings.InterfaceType == 868)
+                            if (m_IntControl.ConnectionSettings.InterfaceType == (short)microsensys.DevTools.Communication.InterfaceControl.InterfaceType.UHF)
                                 FoundEPCs(e.Data);
                             else
                                 FoundUID(e.Data);
