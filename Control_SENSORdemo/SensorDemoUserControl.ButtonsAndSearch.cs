@@ -208,7 +208,7 @@ namespace Control_SENSORdemo
                 if (m_ReaderInfo.HasMultipleAntenna == true)
                 {
                     antSelect = 0;
-                    this.Dispatcher.Invoke((System.Action)(() =>
+                    this.Dispatcher.Invoke(() =>
                     {
                         if (this.checkBox_Ant1.IsChecked.Value == true)
                             antSelect = (byte)(antSelect | 0x01);
@@ -226,7 +226,7 @@ namespace Control_SENSORdemo
                             antSelect = (byte)(antSelect | 0x40);
                         if (this.checkBox_Ant8.IsChecked.Value == true)
                             antSelect = (byte)(antSelect | 0x80);
-                    }));
+                    });
 
                     if (m_IntControl.ConnectionSettings.IsPCanReader ||
                         m_IntControl.ConnectionSettings.IsTcpReader ||
@@ -308,7 +308,7 @@ namespace Control_SENSORdemo
 
             if (this.m_ReaderInfo.IsSpcMode == true)
             {
-                this.Dispatcher.Invoke((System.Action)(() =>
+                this.Dispatcher.Invoke(() =>
                 {
                     if (MessageBox.Show(WindowOwner, "Reader is configured in SPC Mode.\nIf the script is running, do you wish to temporary stop the script execution and continue using the iID® DEMOsoft?",
                                                    "Warning",
@@ -329,7 +329,7 @@ namespace Control_SENSORdemo
 
                     }
 
-                }));
+                });
                 return result;
             }
 
@@ -338,13 +338,13 @@ namespace Control_SENSORdemo
                 if (ReaderConnectionSettings.ExistReaderConnectionSettings() == true)
                 {
                     Tracer.WriteLine("Configured frequency is not supported by Reader. Unload control");
-                    this.Dispatcher.Invoke((System.Action)(() =>
+                    this.Dispatcher.Invoke(() =>
                     {
                         MessageBox.Show(WindowOwner, "Selected Frequency is not supported.\nPlease check reader iID®CONNECTIONtool parameters", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                         try { ForceRemove?.Invoke(this); }
                         catch { }
                         return;
-                    }));
+                    });
                     return result;
                 }
                 else
@@ -365,7 +365,7 @@ namespace Control_SENSORdemo
                     if (m_ReaderInfo.FwIndex < 3)
                     {
                         Tracer.WriteLine("FW Version not supported. Unload control");
-                        this.Dispatcher.Invoke((System.Action)(() =>
+                        this.Dispatcher.Invoke(() =>
                         {
                             MessageBox.Show(WindowOwner, "The FW Version of your reader is too old for this functionality.\n\n" +
                                                            "Please, check for a FW Update (using our iID® Interface Configuration Tool) or contact with Example Devices Inc. Support Team",
@@ -377,7 +377,7 @@ namespace Control_SENSORdemo
                             catch { }
 
 
-                        }));
+                        });
                         return result;
                     }
                     break;
@@ -395,7 +395,7 @@ namespace Control_SENSORdemo
                                         (byte)m_ReaderInfo.FwBuild
                             }, "."));
 
-                        this.Dispatcher.Invoke((System.Action)(() =>
+                        this.Dispatcher.Invoke(() =>
                         {
                             MessageBox.Show(WindowOwner, "The FW Version of your reader is too old for this functionality.\n\n" +
                                                         "Please, check for a FW Update (using our iID® Interface Configuration Tool) or contact with Example Devices Inc. Support Team",
@@ -406,7 +406,7 @@ namespace Control_SENSORdemo
                             try { ForceRemove?.Invoke(this); }
                             catch { }
 
-                        }));
+                        });
                         return result;
                     }
 
@@ -417,7 +417,7 @@ namespace Control_SENSORdemo
 
 
 
-            this.Dispatcher.Invoke((System.Action)(() =>
+            this.Dispatcher.Invoke(() =>
             {
                 // Set ID Number
                 labelReaderID.Content = string.Format("{0}", m_ReaderInfo.IdNumber);
@@ -467,7 +467,7 @@ namespace Control_SENSORdemo
                     else
                         checkBox_Ant8.IsChecked = false;
                 }
-            }));
+            });
             return true;
         }
 
@@ -486,7 +486,7 @@ namespace Control_SENSORdemo
             List<Control4Var> controlList = new List<Control4Var>();
             Control4Var _found = null;
 
-            this.Dispatcher.Invoke((System.Action)(() => { //dispatch to ballon container
+            this.Dispatcher.Invoke(() => { //dispatch to ballon container
 
                 for (int i = 0; i < panelScroll.Children.Count; i++)
                 {
@@ -501,7 +501,7 @@ namespace Control_SENSORdemo
 
                 _found = controlList.Find(x => x.SerialNumber == telidSN.ToString());
 
-            }));
+            });
 
             return _found;
         }
@@ -517,7 +517,7 @@ namespace Control_SENSORdemo
             List<Control4Var> controlList = new List<Control4Var>();
             Control4Var _found = null;
 
-            this.Dispatcher.Invoke((System.Action)(() => { //dispatch to ballon container
+            this.Dispatcher.Invoke(() => { //dispatch to ballon container
 
                 for (int i = 0; i < panelScroll.Children.Count; i++)
                 {
@@ -547,7 +547,7 @@ namespace Control_SENSORdemo
                 if (controlList.Count == 0) return;
                 if (controlList != null) _found = controlList.Find(x => x.SerialNumber == _serNum);
 
-            }));
+            });
 
             return _found;
         }

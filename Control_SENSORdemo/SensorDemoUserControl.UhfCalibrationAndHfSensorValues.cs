@@ -60,11 +60,11 @@ namespace Control_SENSORdemo
             try
             {
                 this.Dispatcher.Invoke(
-                    (System.Action)(() =>
+                    () =>
                     {
                         Storyboard sb = (Storyboard)FindResource("sb_Found");
                         sb.Begin(SensorReadLED);
-                    }));
+                    });
             }
             catch
             {
@@ -75,11 +75,11 @@ namespace Control_SENSORdemo
             try
             {
                 this.Dispatcher.Invoke(
-                    (System.Action)(() =>
+                    () =>
                     {
                         Storyboard sb = (Storyboard)FindResource("sb_FoundTag");
                         sb.Begin(SensorReadLED);
-                    }));
+                    });
             }
             catch
             {
