@@ -43,7 +43,7 @@ namespace Control_SENSORdemo
         {
             try
             {
-                Tracer.WriteCMD_Result((byte)e.Result, e.OperationName);
+                Tracer.WriteCMD_Result(e.Result, e.OperationName);
 
                 // The whole name-based dispatch below applies only to successful results. Failures
                 // reach only the result-code switch further down.

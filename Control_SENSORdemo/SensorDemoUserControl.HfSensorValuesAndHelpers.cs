@@ -46,7 +46,7 @@ namespace Control_SENSORdemo
                 throw new Exception("Code Bytes not load!");
             }
 
-            DecimalDigits digits = m_Settings.GetDecimalDigits((Byte)_data[0], (Byte)_data[1], m_temporalControl.TELID_HF_BytesCodes);
+            DecimalDigits digits = m_Settings.GetDecimalDigits(_data[0], _data[1], m_temporalControl.TELID_HF_BytesCodes);
 
             List<Byte> data = new List<Byte>();
             data.AddRange(_data);
@@ -376,7 +376,7 @@ namespace Control_SENSORdemo
             }
             //Byte 3: Always 0
 
-            DecimalDigits digits = m_Settings.GetDecimalDigits((Byte)_data[0], (Byte)_data[1], null);
+            DecimalDigits digits = m_Settings.GetDecimalDigits(_data[0], _data[1], null);
 
             int add;
             double val = 0.0;
@@ -445,7 +445,7 @@ namespace Control_SENSORdemo
                 throw new Exception("Sensor bigger than 1 still not implemented!");
             }
 
-            DecimalDigits digits = m_Settings.GetDecimalDigits((Byte)_data[0], (Byte)_data[1], null);
+            DecimalDigits digits = m_Settings.GetDecimalDigits(_data[0], _data[1], null);
 
             if (m_temporalControl.TELID_HF_BytesCodes == null)
             {
@@ -580,7 +580,7 @@ namespace Control_SENSORdemo
                     Array.Copy(_data, 1 + 1, telid200Raw, 0, telid200Raw.Length);
                     measurements = SensorMeasurement.ParseFromTelid200Raw(telid200Raw);
 
-                    DecimalDigits digits = m_Settings.GetDecimalDigits((Byte)_data[0], (Byte)_data[1], null);
+                    DecimalDigits digits = m_Settings.GetDecimalDigits(_data[0], _data[1], null);
 
                     foreach (SensorMeasurement measurement in measurements)
                     {
@@ -614,7 +614,7 @@ namespace Control_SENSORdemo
                 throw new Exception("Sensor Typ still not implemented!");
             }
 
-            DecimalDigits digits = m_Settings.GetDecimalDigits((Byte)_data[0], (Byte)_data[1], null);
+            DecimalDigits digits = m_Settings.GetDecimalDigits(_data[0], _data[1], null);
 
 
             SensorMeasurement measurement = null;

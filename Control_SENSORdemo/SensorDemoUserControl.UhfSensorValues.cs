@@ -568,7 +568,7 @@ namespace Control_SENSORdemo
                         if (hostControl == null) return;
 
                         // two 16bit signed ints, first is ADC value, second is NTC value
-                        Int32 tempVal = (int)_response[10] * 256 + (int)_response[11];
+                        Int32 tempVal = _response[10] * 256 + _response[11];
                         if (tempVal == 0) return;	// no valid measurement
 
                         tempVal &= 0x7fff; // two's complement for negative numbers

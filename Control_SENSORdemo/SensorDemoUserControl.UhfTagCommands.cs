@@ -278,9 +278,9 @@ namespace Control_SENSORdemo
                         // empty mask is selected and the mask becomes 0x01. A second tag on port
                         // 0x01 gives 0x01 & 0x01 = 1 and is skipped. Port 0x02 then gives 0 and is
                         // selected, making the mask 0x03.
-                        if (m_ReaderInfo.HasMultipleAntenna && ((byte)(l_Antennas & l_currentAntennaPortNumber)) == 0)
+                        if (m_ReaderInfo.HasMultipleAntenna && (l_Antennas & l_currentAntennaPortNumber) == 0)
                         {
-                            l_Antennas |= (byte)l_currentAntennaPortNumber;
+                            l_Antennas |= l_currentAntennaPortNumber;
 
                             // For these connection types, the select command is queued by name
                             // only, with no v4 frame attached. All other readers get a frame built
