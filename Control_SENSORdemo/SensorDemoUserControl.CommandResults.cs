@@ -287,13 +287,10 @@ namespace Control_SENSORdemo
                                 string[] split = e.OperationName.Split('_');
                                 if (!int.TryParse(split[1], NumberStyles.HexNumber, CultureInfo.CurrentCulture, out int antennaPort)) antennaPort = 0;  
                                 
-                                string s = split[2];
-                                int offset = 0;
-
                                 // Converts the hex text to bytes, unpacks them from 6-bit
                                 // characters starting at offset 0, and parses the text into
                                 // product group, code, version and serial number.
-                                UID_QCMICS uid = new UID_QCMICS(ASCII_6bit.ToASCIIString(HEXString.ToByteArray(s), offset));
+                                UID_QCMICS uid = new UID_QCMICS(ASCII_6bit.ToASCIIString(HEXString.ToByteArray(split[2]), 0));
                                 if (uid == null) return;
 
                                 // Looks up an existing UHF panel only. If no panel matches,
@@ -378,8 +375,7 @@ namespace Control_SENSORdemo
                         {
                             // A DSFID from 0x80 to 0x9F means 12 bytes from index 2 hold a 6-bit
                             // packed ID, which is unpacked to text before parsing.
-                            int offset = 0;
-                            dinUidMss = new UID_QCMICS(ASCII_6bit.ToASCIIString(_readData.GetRange(2, 12).ToArray(), offset));
+                            dinUidMss = new UID_QCMICS(ASCII_6bit.ToASCIIString(_readData.GetRange(2, 12).ToArray(), 0));
                             Tracer.WriteLine(string.Format("PG: {0}, PC: {1}, VC: {2}, WaitTimeByte: 0x{3:X}",
                                                 dinUidMss.ProductGroup, dinUidMss.ProductCode, dinUidMss.ProductVersion, waitTimeByte));
                         }
@@ -485,8 +481,7 @@ namespace Control_SENSORdemo
                             // Chooses a calibration read by HF product code. Each branch adds
                             // nothing once calibration is present, which lets the same tag go on
                             // to sensor reading on its next detection.
-                            byte productCode = m_temporalControl.TELID_HF_BytesCodes.ProductCode;
-                            switch (productCode)
+                            switch (m_temporalControl.TELID_HF_BytesCodes.ProductCode)
                             {
                                 // The first command is added only when calibration is missing.
                                 // When calibration exists, the break leaves the switch, so the
@@ -508,9 +503,7 @@ namespace Control_SENSORdemo
                                     // 0x11 and 0x21 to 0x23 go to the T241 parser, and 0x31 or
                                     // 0x32 to the T243 parser. Any other version queues no fetch,
                                     // so only the start command and the wait are sent.
-                                    byte versionCode = m_temporalControl.TELID_HF_BytesCodes.VersionCode;
-
-                                    switch (versionCode)
+                                    switch (m_temporalControl.TELID_HF_BytesCodes.VersionCode)
                                     {
                                         case 0x11:
                                         case 0x21:

@@ -25,9 +25,8 @@ namespace Control_SENSORdemo
             string realOpName = _operationName.Substring(0, (_operationName.IndexOf("_") + 1));
             string uidHexString = _operationName.Substring(_operationName.IndexOf("_") + 1);
 
-            int uidStart = 0;
             UID_QCMICS uid = new UID_QCMICS(microsensys.DevTools.Converter.ASCII_6bit.ToASCIIString(
-                                        microsensys.DevTools.Converter.HEXString.ToByteArray(uidHexString), uidStart));
+                                        microsensys.DevTools.Converter.HEXString.ToByteArray(uidHexString), 0));
             if (uid == null) { return; }
 
             SecondaryControls.Control4Var tempControl = FindCustomControl_UHF(uid.ProductGroup, uid.ProductCode, uid.ProductVersion, uid.SerNum);

@@ -37,10 +37,8 @@ namespace Control_SENSORdemo
 
             string uid_as_HEXstring = splitted[2];
 
-            int start_ascii = 0;
-
             byte[] uid_as_byteArray = HEXString.ToByteArray(uid_as_HEXstring);
-            string uid_as_ASCIIstring = ASCII_6bit.ToASCIIString(uid_as_byteArray, start_ascii);
+            string uid_as_ASCIIstring = ASCII_6bit.ToASCIIString(uid_as_byteArray, 0);
             UID_QCMICS uid = new UID_QCMICS(uid_as_ASCIIstring);
             if (uid == null) return;
 

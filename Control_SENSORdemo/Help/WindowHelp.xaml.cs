@@ -28,9 +28,7 @@ namespace Control_SENSORdemo.Help
             // The part has only the English page.
             Title = "Help";
 
-            SENSORdemoHelp_en _help = new SENSORdemoHelp_en();
-
-            root.Children.Add(_help);
+            root.Children.Add(new SENSORdemoHelp_en());
         }
 
         private void Window_Closing(object sender, CancelEventArgs e)
