@@ -12,7 +12,7 @@ namespace iID_DEMOsoft_2020
     /// <summary>
     /// Interaction logic for App.xaml
     /// </summary>
-    // ANALYSIS: disable once InconsistentNaming
+    // ReSharper disable once InconsistentNaming
     public partial class App : Application
     {
         public static void SelectUICulture(string _culture)

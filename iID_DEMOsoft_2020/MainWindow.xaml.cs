@@ -29,7 +29,7 @@ namespace iID_DEMOsoft_2020
     /// <summary>
     /// Interaction logic for MainWindow.xaml
     /// </summary>
-    // ANALYSIS: disable once InconsistentNaming
+    // ReSharper disable once InconsistentNaming
     public partial class MainWindow : Window
     {
         /// <summary>

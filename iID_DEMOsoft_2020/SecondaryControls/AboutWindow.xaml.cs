@@ -16,7 +16,7 @@ namespace iID_DEMOsoft_2020.SecondaryControls
     /// <summary>
     /// Interaction logic for AboutWindow.xaml
     /// </summary>
-    // ANALYSIS: disable once InconsistentNaming
+    // ReSharper disable once InconsistentNaming
     public partial class AboutWindow : Window
     {
         /// <summary>
