@@ -219,10 +219,10 @@ namespace Control_SCANdemo
                     m_IntControl.StartSendingCommands(commands);
                 }
             }
-            catch (Exception yy)
+            catch (Exception ex)
             {
-                Tracer.WriteLine(yy.ToString());
-                Tracer.WriteLine(yy.StackTrace);
+                Tracer.WriteLine(ex.ToString());
+                Tracer.WriteLine(ex.StackTrace);
             }
         }
 
@@ -281,10 +281,10 @@ namespace Control_SCANdemo
                         break;
                 }
             }
-            catch (Exception yy)
+            catch (Exception ex)
             {
-                Tracer.WriteLine(yy.ToString());
-                Tracer.WriteLine(yy.StackTrace);
+                Tracer.WriteLine(ex.ToString());
+                Tracer.WriteLine(ex.StackTrace);
             }
         }
 
