@@ -206,7 +206,7 @@ namespace Control_SCANdemo
                 Tracer.WriteLine(e.readerState.ToString());
                 if (e.readerState == ReaderState.Ready && !m_ReaderInfo.DetectionCompleted)
                 {
-                    m_ReaderInfo.SetReaderIdInfo(e, (int)m_IntControl.ConnectionSettings.InterfaceType);
+                    m_ReaderInfo.SetReaderIdInfo(e, m_IntControl.ConnectionSettings.InterfaceType);
 
                     List<Command> commands = new List<Command>();
                     commands.Add(new Command(ReaderCommandNames.GetHwInfo, m_IntControl.getv4Command(0x10, Reader_CMDs.GetHardwareInformation, new byte[] { StdParams.GET_byte, 0 }), null, new CommandInfo.ErrorHandling(true, true)));
@@ -230,7 +230,7 @@ namespace Control_SCANdemo
         {
             try
             {
-                Tracer.WriteCMD_Result((byte)e.Result, e.OperationName);
+                Tracer.WriteCMD_Result(e.Result, e.OperationName);
                 if (e.Result != 0x00)
                 {
                     return;
@@ -312,8 +312,8 @@ namespace Control_SCANdemo
                     {
                         Tracer.WriteLine("Reader is configured in SPC mode. Stop Script");
                         List<Command> cmds = new List<Command>();
-                        cmds.Add(new Command(ReaderCommandNames.StopScript, m_IntControl.getv4Command((byte)0x10, Reader_CMDs.StopScript, StdParams.SET), null, new CommandInfo.ErrorHandling(true, true)));
-                        cmds.Add(new Command(ReaderCommandNames.GetAntennaInfo, m_IntControl.getv4Command((byte)0x10, Reader_CMDs.SelectAntenna, StdParams.GET), null, new CommandInfo.ErrorHandling(true, true)));
+                        cmds.Add(new Command(ReaderCommandNames.StopScript, m_IntControl.getv4Command(0x10, Reader_CMDs.StopScript, StdParams.SET), null, new CommandInfo.ErrorHandling(true, true)));
+                        cmds.Add(new Command(ReaderCommandNames.GetAntennaInfo, m_IntControl.getv4Command(0x10, Reader_CMDs.SelectAntenna, StdParams.GET), null, new CommandInfo.ErrorHandling(true, true)));
                         cmds.Add(new Command(ReaderCommandNames.ReaderDetectProcedureCompleted));
                         m_IntControl.StartSendingCommands(cmds);
                     }
