@@ -231,7 +231,7 @@ namespace Control_SCANdemo
             try
             {
                 Tracer.WriteCMD_Result(e.Result, e.OperationName);
-                if (e.Result != 0x00)
+                if (e.Result != (byte)eCommandResult.Success)
                 {
                     return;
                 }
