@@ -360,7 +360,7 @@ namespace Control_SCANdemo
         private void StartSearchingForTAG()
         {
             List<Command> _commandList = new List<Command>();
-            if (m_IntControl.ConnectionSettings.InterfaceType == 868)
+            if (m_IntControl.ConnectionSettings.InterfaceType == (short)(interfaceTypes.type_uhf))
             {
                 if (m_ReaderInfo.HasMultipleAntenna)
                 {
@@ -406,7 +406,7 @@ namespace Control_SCANdemo
                 uint tagSystem = m_IntControl.ConnectionSettings.TagSystem;
                 switch (m_IntControl.ConnectionSettings.ProtocolType)
                 {
-                    case 0x03:
+                    case Protocol_Types.ProtocolType_3000:
                         _commandList.Add(new Command(ReaderCommandNames.ReadReaderID, m_IntControl.get3000Command(0xF6, null)));
                         if ((tagSystem & MaskValues.Mask_ISO15693) != 0 || (tagSystem & MaskValues.Mask_ISO15696Antiollision) != 0)
                             _commandList.Add(new Command(ScanCommandNames.ISO15693Search, m_IntControl.get3000Command(ScanCommandBytes.getISO15693_CMD, null), null, new CommandInfo.ErrorHandling(false, true)));
@@ -427,7 +427,7 @@ namespace Control_SCANdemo
                         if ((tagSystem & MaskValues.Mask_ISO14443A) != 0)
                             _commandList.Add(new Command(ScanCommandNames.ISO14443ASearch, m_IntControl.get3000Command(ScanCommandBytes.getISO14443A_CMD, null), null, new CommandInfo.ErrorHandling(false, true)));
                         break;
-                    case 0x04:
+                    case Protocol_Types.ProtocolType_iIDBUS:
                         _commandList.Add(new Command(ReaderCommandNames.ReadReaderID, m_IntControl.getv4Command(0x10, Reader_CMDs.GetReaderInformation, StdParams.GET)));
                         if ((tagSystem & MaskValues.Mask_ISO15693) != 0)
                             _commandList.Add(new Command(ScanCommandNames.ISO15693Search, m_IntControl.getv4Command(0x50, ScanCommandBytes.getHF_ISO15693_CMDs, StdParams.GET), null, new CommandInfo.ErrorHandling(false, true)));
